@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Telrilor.Caisse.Desktop.Views.Shell
+{
+    public partial class MasterCartView : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML. This view adds no behaviour in code.
+        /// </summary>
+        public MasterCartView()
+        {
+            InitializeComponent();
+        }
+    }
+}
