@@ -106,6 +106,7 @@ namespace Telrilor.Caisse.Desktop.Common
             // before any XAML window is built.
             try { Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(code.Trim()); }
             catch { /* code non reconnu → on garde la langue précédente */ }
+            Localization.LocProvider.Instance.Refresh();
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ using Telrilor.Caisse.Desktop.Devices.Transport;
 using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Caisse.Desktop.Localization;
 using Telrilor.Caisse.Desktop.Views.Modales;
-using Telrilor.Models.Entities;
+using Telrilor.Models;
 
 namespace Telrilor.Caisse.Desktop.Devices
 {

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop.ViewModels;
+using Telrilor.Models;
 
 namespace Telrilor.Caisse.Desktop.Infrastructure
 {

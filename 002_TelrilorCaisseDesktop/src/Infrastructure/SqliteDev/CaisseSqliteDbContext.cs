@@ -2,6 +2,7 @@ using System.Data.Entity;
 using System.Data.SQLite;
 using Telrilor.BusinessLogic;
 using Telrilor.Caisse.Desktop.Infrastructure.SqlitePoc;
+using Telrilor.Models;
 
 namespace Telrilor.Caisse.Desktop.Infrastructure.SqliteDev {
   /// <summary>

@@ -13,6 +13,7 @@ using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop.Common;
 using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Caisse.Desktop.Localization;
+using Telrilor.Models;
 
 namespace Telrilor.Caisse.Desktop.Views.Catalog
 {

@@ -5,6 +5,7 @@ using System.Windows;
 using Telrilor.Caisse.Desktop.Common;
 using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Caisse.Desktop.Localization;
+using Telrilor.Models;
 
 namespace Telrilor.Caisse.Desktop.Views.Modales
 {

@@ -7,6 +7,7 @@ using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Caisse.Desktop.Localization;
 using Telrilor.Caisse.Desktop.ViewModels;
 using Telrilor.Caisse.Desktop.Views.Modales;
+using Telrilor.Models;
 
 namespace Telrilor.Caisse.Desktop.Views.Setup
 {
