@@ -28,6 +28,8 @@ namespace Telrilor.Models
         public DateTime date_create { get; set; }
         public DateTime date_vente { get; set; }
         public string opUid { get; set; }
+        /// <summary>Restaurant table (RESTO_TABLE) the sale was taken at; null at the counter.</summary>
+        public int? fk_table { get; set; }
 
         public JOURNAL JOURNAL { get; set; }
         public TIER TIER { get; set; }

@@ -275,7 +275,8 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
                 user_create TEXT,
                 date_create DATETIME NOT NULL DEFAULT (datetime('now','localtime')),
                 date_vente DATETIME NOT NULL DEFAULT (datetime('now','localtime')),
-                opUid TEXT)",
+                opUid TEXT,
+                fk_table INTEGER)",
 
             @"CREATE TABLE IF NOT EXISTS Article (
                 id INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -340,7 +341,16 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
                 id INTEGER PRIMARY KEY AUTOINCREMENT)",
 
             @"CREATE TABLE IF NOT EXISTS STAToSALEoFLOW (
-                id INTEGER PRIMARY KEY AUTOINCREMENT)"
+                id INTEGER PRIMARY KEY AUTOINCREMENT)",
+
+            // Restaurant tables (TableService). col/row: place on the plan, -1 = not placed.
+            // A table's order is its parked sale (VENTE.state 3, VENTE.fk_table).
+            @"CREATE TABLE IF NOT EXISTS RESTO_TABLE (
+                id INTEGER PRIMARY KEY AUTOINCREMENT,
+                libelle TEXT,
+                col INTEGER NOT NULL DEFAULT -1,
+                row INTEGER NOT NULL DEFAULT -1,
+                is_counter BIT NOT NULL DEFAULT 0)"
         };
     }
 }
