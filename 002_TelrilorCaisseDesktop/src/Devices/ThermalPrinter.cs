@@ -114,7 +114,7 @@ namespace Telrilor.Caisse.Desktop.Devices
                 // The drawer kick only exists as ESC/POS bytes. In any other mode the call
                 // succeeds without doing anything, and the layout is not applied because nothing
                 // is rendered.
-                if (config.EffectiveMode() != PrinterMode.Escpos) return true;
+                if (config.EffectiveMode() != PrinterMode.EscPos) return true;
 
                 using (var transport = config.CreateTransport())
                     return transport.Send(DrawerKick, out error);
@@ -846,10 +846,10 @@ namespace Telrilor.Caisse.Desktop.Devices
             // before feeding.
             Write(s, AlignCenter);
 
-            var rawAscii = Encoding.ASCII.GetBytes(filtered);
-            // The bytes sent are the filtered ASCII text, so a code that was only non-printable or
-            // non-ASCII characters never reaches here. FilterPrintableAscii returns empty and the
-            // method exits early.
+            // CODE128 data starts with the code set selector "{B", and a literal '{' is sent as
+            // "{{". A code that was only non-printable or non-ASCII characters never reaches here:
+            // FilterPrintableAscii returns empty and the method exits early.
+            var rawAscii = Encoding.ASCII.GetBytes("{B" + filtered.Replace("{", "{{"));
             Write(s, new byte[] { 0x1D, 0x6B, 0x49, (byte)rawAscii.Length }); // GS k 73 N
             s.Write(rawAscii, 0, rawAscii.Length);
             s.WriteByte(0x0A);
@@ -868,9 +868,10 @@ namespace Telrilor.Caisse.Desktop.Devices
             var sb = new StringBuilder(code.Length);
             foreach (var ch in code)
                 if (ch >= 0x20 && ch <= 0x7E) sb.Append(ch);
-            // The length goes out as the single byte N in the GS k header, so the payload is
-            // capped at 255 characters to fit in it. Longer codes are cut, not rejected.
-            if (sb.Length > 255) sb.Length = 255;
+            // The length goes out as the single byte N in the GS k header, so the code is capped
+            // at 126 characters: with "{B" and every '{' doubled the payload stays within 255.
+            // Longer codes are cut, not rejected.
+            if (sb.Length > 126) sb.Length = 126;
             return sb.ToString();
         }
 

@@ -309,6 +309,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 sb.AppendLine(Strings.PrinterSettings_DiagTargetPrinter + (cfg.EffectiveTargetName()));
                 sb.AppendLine(Strings.PrinterSettings_DiagDefaultPrinter + (RawPrinterHelper.GetDefaultPrinterName() ?? Strings.PrinterSettings_DiagNone));
                 sb.AppendLine(Strings.PrinterSettings_DiagTransport + cfg.Transport + (cfg.DumpToFile ? Strings.PrinterSettings_DiagDumpFile : ""));
+                if (cfg.DumpToFile || cfg.Transport == Devices.Transport.PrinterTransportKind.File) sb.AppendLine("  " + Devices.Transport.FileTransport.DumpPath);
                 sb.AppendLine(Strings.PrinterSettings_DiagWidth + cfg.Width + Strings.PrinterSettings_DiagColumns);
                 sb.AppendLine(Strings.PrinterSettings_DiagCopies + cfg.Copies);
                 sb.AppendLine(Strings.PrinterSettings_DiagCut + (cfg.CutPaper ? Strings.PrinterSettings_DiagYes : Strings.PrinterSettings_DiagNo));
