@@ -227,7 +227,7 @@ namespace Telrilor.Caisse.Desktop
 
             if (UserSession.MustChangePin)
             {
-                ChangePinWindow changePin = new ChangePinWindow(mandatory: true);
+                ChangePinWindow changePin = new ChangePinWindow(forced: true);
                 bool? changeResult = changePin.ShowDialog();
                 if (!changeResult.GetValueOrDefault())
                 {
