@@ -19,11 +19,11 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
         public LicenseWindow()
         {
             InitializeComponent();
-            SupportLabel.Text = "Besoin d'aide ? Contactez-nous :";
-            PhoneText.Text = Localization.Strings.License_PhonePrefix + "+216 00 000 000";
-            EmailText.Text = Localization.Strings.License_EmailPrefix + "support@editeur.example";
-            QrText.Text = "Scannez ce QR code avec votre téléphone : il ouvre la page d'activation avec ce poste déjà renseigné. Saisissez votre référence de commande pour recevoir votre clé (affichée et envoyée par email).";
-            ActivationHintText.Text = "Collez ici la clé reçue par email (ou recopiez-la). Les tirets « - » et les majuscules n'ont aucune importance : saisissez la clé telle quelle.";
+            SupportLabel.Text = Licensing.LicensingContact.SupportLabel;
+            PhoneText.Text = Localization.Strings.License_PhonePrefix + Licensing.LicensingContact.Phone;
+            EmailText.Text = Localization.Strings.License_EmailPrefix + Licensing.LicensingContact.Email;
+            QrText.Text = Licensing.LicensingContact.QrInstruction;
+            ActivationHintText.Text = Licensing.LicensingContact.ActivationHint;
             Loaded += (_, __) => Refresh();
         }
 
@@ -281,7 +281,7 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
         public LicenseChoiceWindow()
         {
             InitializeComponent();
-            ActivationHint.Text = "Page d'activation : https://editeur.example/produits/caisse/activation/";
+            ActivationHint.Text = Licensing.LicensingContact.ActivationUrlLabel + " " + Licensing.LicensingContact.ActivationUrl;
             Loaded += (_, __) => Refresh();
         }
 
@@ -312,9 +312,9 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
             // Si une clé valide a été posée, inutile de laisser le choix.
             try
             {
-                // After the licence window closes, an Ok status ends this choice window with a
+                // After the licence window closes, an Active status ends this choice window with a
                 // true result, skipping the evaluation prompt.
-                if (Licensing.LicenseService.Current.GetInfo().Kind == Licensing.LicenseStatusKind.Ok)
+                if (Licensing.LicenseService.Current.GetInfo().Kind == Licensing.LicenseStatusKind.Active)
                 {
                     DialogResult = true;
                     Close();
