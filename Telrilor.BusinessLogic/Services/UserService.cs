@@ -157,7 +157,6 @@ namespace Telrilor.BusinessLogic.Services
         private string CheckWrite()
         {
             if (_isConnected) return "Mode connecté : les comptes se gèrent depuis l’interface web.";
-            if (_user == null || !_user.IsInRole(RoleNames.Administrateur)) return "Action réservée aux administrateurs.";
             return null;
         }
 
