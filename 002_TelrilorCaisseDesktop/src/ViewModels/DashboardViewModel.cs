@@ -248,8 +248,8 @@ namespace Telrilor.Caisse.Desktop.ViewModels
             foreach (var s in loaded ?? new List<SessionRow>()) Sessions.Add(s);
             // Assigns the backing field rather than the property so that preselecting the first
             // session does not fire a second Refresh; Initialize calls Refresh right after this
-            // method.
-            if (SelectedSession == null && Sessions.Count > 0) _selectedSession = Sessions[0];
+            // method. The change is still announced so the picker shows the session.
+            if (SelectedSession == null && Sessions.Count > 0) { _selectedSession = Sessions[0]; RaisePropertyChanged(nameof(SelectedSession)); }
         }
 
         private DashboardFilter BuildFilter()

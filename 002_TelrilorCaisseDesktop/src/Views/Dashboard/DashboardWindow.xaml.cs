@@ -3,6 +3,7 @@ namespace Telrilor.Caisse.Desktop.Views.Dashboard;
 using System.Windows;
 using System.Windows.Controls;
 using Telrilor.Caisse.Desktop.ViewModels;
+using Localization = Telrilor.Caisse.Desktop.Localization;
 
 /// <summary>
 /// Fenêtre Tableau de bord.

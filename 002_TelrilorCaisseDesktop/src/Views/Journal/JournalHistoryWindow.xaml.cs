@@ -10,6 +10,7 @@ using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop.Common;
 using Telrilor.Caisse.Desktop.Devices;
 using Telrilor.Caisse.Desktop.Infrastructure;
+using Localization = Telrilor.Caisse.Desktop.Localization;
 
 /// <summary>
 /// "Consulter les journaux" — les N derniers journaux (Z) de la caisse avec
