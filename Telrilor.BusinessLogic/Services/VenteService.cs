@@ -102,6 +102,72 @@ namespace Telrilor.BusinessLogic.Services
             }
         }
 
+        public VenteView LoadVenteView(VENTE vente)
+        {
+            return new VenteView
+            {
+                id = vente.id,
+                code = vente.code,
+                nom = vente.TIER != null ? vente.TIER.nom : null,
+                Date = vente.date_vente,
+                netApayer = vente.netApayer,
+                Articles = vente.Articles.Where(a => a.state != 2).OrderBy(a => a.numero).Select(a => new VenteViewArticle
+                {
+                    id = a.id, libelle = a.PRODUIT != null ? a.PRODUIT.libelle : null, quantite = a.quantite, prix = a.prix, montant = a.montant
+                }).ToList(),
+                Payements = vente.PAIEMENTs.Where(p => p.state != 2).Select(p => new VenteViewPaiement { id = p.id, mode = p.mode, avance = p.avance }).ToList()
+            };
+        }
+
+        /// <summary>
+        /// Annule la vente si toutes ses lignes sont cochées (state 2, stock rendu, créances annulées) ; sinon
+        /// retire les lignes cochées, réduit celles dont view.quantite est plus petite, annule les paiements cochés,
+        /// recalcule les totaux et enregistre l'ajustement en espèces (positif : encaissé, négatif : rendu).
+        /// </summary>
+        public OperationResult AnnulerVente(VenteView view, decimal ajustement)
+        {
+            if (view == null) return OperationResult.Fail("Aucune vente.");
+            var v = _db.Set<VENTE>().Include(x => x.Articles).Include(x => x.PAIEMENTs).FirstOrDefault(x => x.id == view.id);
+            if (v == null) return OperationResult.Fail("Vente introuvable.");
+            if (v.state != 0) return OperationResult.Fail("Seule une vente validée peut être annulée ou modifiée.");
+            var actifs = v.Articles.Where(a => a.state != 2).ToList();
+            bool totale = actifs.All(a => view.Articles.Any(x => x.id == a.id && x.chk));
+            bool ttc = v.netApayer == VenteCalcul.Arrondi(v.total - (v.remise ?? 0m));
+            var now = DateTime.Now;
+
+            using (var tx = _db.Database.BeginTransaction())
+            {
+                foreach (var a in actifs)
+                {
+                    var x = view.Articles.FirstOrDefault(l => l.id == a.id);
+                    decimal rendu = totale || (x != null && x.chk) ? a.quantite : (x != null && x.quantite > 0 && x.quantite < a.quantite ? a.quantite - x.quantite : 0m);
+                    if (rendu == 0m) continue;
+                    var mvt = _stock.Mouvement(a.FK_PRODUIT, rendu, v.FK_CLIENT, v.code);
+                    if (!mvt.Success) return mvt;
+                    if (rendu == a.quantite) { a.state = 2; continue; }
+                    a.montant = VenteCalcul.Arrondi(a.montant * (a.quantite - rendu) / a.quantite);
+                    a.quantite -= rendu;
+                }
+                foreach (var p in v.PAIEMENTs.Where(p => p.state != 2).ToList())
+                {
+                    if (!totale && !view.Payements.Any(x => x.id == p.id && x.chk)) continue;
+                    p.state = 2;
+                    if (p.FK_CREANCE.HasValue) _creances.Reduire(p.FK_CREANCE.Value, p.reste);
+                }
+                if (totale) v.state = 2;
+                else
+                {
+                    var t = VenteCalcul.Totaux(v.Articles.Where(a => a.state != 2).Select(a => (a.montant, a.tva ?? 0m)), v.remise ?? 0m, ttc);
+                    v.total = t.Brut; v.remise = t.Remise; v.tva = t.Tva; v.netApayer = t.Net;
+                    if (ajustement != 0m)
+                        v.PAIEMENTs.Add(new PAIEMENT { mode = ModePaiement.Caisse, montant = ajustement, avance = ajustement, state = 0, date = now, date_create = now, user_create = _user.Name });
+                }
+                _db.SaveChanges();
+                tx.Commit();
+            }
+            return OperationResult.Ok(totale ? "Vente annulée." : "Vente modifiée.");
+        }
+
         /// <summary>Supprime une vente en attente (state 3) avec ses lignes et paiements.</summary>
         public OperationResult Delete(int venteId)
         {

@@ -340,7 +340,18 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
                 id INTEGER PRIMARY KEY AUTOINCREMENT)",
 
             @"CREATE TABLE IF NOT EXISTS STAToSALEoFLOW (
-                id INTEGER PRIMARY KEY AUTOINCREMENT)"
+                id INTEGER PRIMARY KEY AUTOINCREMENT)",
+
+            // Audit log (AuditService, parameterised SQL; not in the EF model).
+            @"CREATE TABLE IF NOT EXISTS AUDIT_LOG (
+                id INTEGER PRIMARY KEY AUTOINCREMENT,
+                date_action DATETIME,
+                action TEXT,
+                entity TEXT,
+                entity_id INTEGER,
+                user_name TEXT,
+                user_id TEXT,
+                details TEXT)"
         };
     }
 }

@@ -330,20 +330,17 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                     string.Format(Strings.Annulation_AdminReasonModification, _venteView.code))) return;
 
             // Grid state is copied back into the VenteView by id just before the service call; a
-            // view line with no matching row is left unchecked, and only reduced quantities are
-            // written, so unchanged lines keep their loaded quantity.
+            // view line with no matching row is left unchecked, and each line gets either its
+            // reduced or its sold quantity.
             foreach (var av in _venteView.Articles)
             {
                 var row = Articles.FirstOrDefault(r => r.Id == av.id);
                 if (row == null) { av.chk = false; continue; }
                 av.chk = row.Chk;
 
-                if (!row.Chk && row.HasValidNewQuantite && row.NewQuantite < row.Quantite)
-                {
-                    // This overwrites the loaded quantity in _venteView itself; if the service
-                    // then fails, the view keeps the new value for a retry.
-                    av.quantite = row.NewQuantite;
-                }
+                // The sold quantity is written back when not reduced, so a retry after a failure
+                // never sends an earlier reduction.
+                av.quantite = !row.Chk && row.HasValidNewQuantite && row.NewQuantite < row.Quantite ? row.NewQuantite : row.Quantite;
             }
 
             foreach (var pv in _venteView.Payements)

@@ -284,6 +284,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             }
 
             var closedJournalId = _journalId;
+            SyncServer.Use(AppMode.IsConnected ? AppMode.SyncServerUrl : null, AppDbContextFactory.Create);
             // Sync errors are swallowed. The dialog still returns true, since the journal is
             // already closed.
             try { Push.PushJournalAsync(closedJournalId, default(CancellationToken)); } catch { }

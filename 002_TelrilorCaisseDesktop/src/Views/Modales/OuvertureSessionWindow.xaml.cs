@@ -12,6 +12,7 @@ using Telrilor.BusinessLogic.Services.SyncServices;
 using Telrilor.Caisse.Desktop.Common;
 using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Models;
+using Localization = Telrilor.Caisse.Desktop.Localization;
 
 /// <summary>
 /// Modale d'ouverture de session : fond de caisse + confirmation sans fond +
@@ -119,6 +120,7 @@ public partial class OuvertureSessionWindow : Window
         try
         {
             using var cts = new CancellationTokenSource();
+            SyncServer.Use(AppMode.IsConnected ? AppMode.SyncServerUrl : null, AppDbContextFactory.Create);
             var pullResult = Pull.PullCatalogAsync(cts.Token);
             // Catalogue sync never stops the opening: every outcome, failures included, only sets
             // the info text.
