@@ -343,6 +343,17 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
             @"CREATE TABLE IF NOT EXISTS STAToSALEoFLOW (
                 id INTEGER PRIMARY KEY AUTOINCREMENT)",
 
+            // Audit log (AuditService, parameterised SQL; not in the EF model).
+            @"CREATE TABLE IF NOT EXISTS AUDIT_LOG (
+                id INTEGER PRIMARY KEY AUTOINCREMENT,
+                date_action DATETIME,
+                action TEXT,
+                entity TEXT,
+                entity_id INTEGER,
+                user_name TEXT,
+                user_id TEXT,
+                details TEXT)",
+
             // Restaurant tables (TableService). col/row: place on the plan, -1 = not placed.
             // A table's order is its parked sale (VENTE.state 3, VENTE.fk_table).
             @"CREATE TABLE IF NOT EXISTS RESTO_TABLE (
