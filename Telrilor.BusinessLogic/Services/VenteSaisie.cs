@@ -27,6 +27,8 @@ namespace Telrilor.BusinessLogic.Services
         public bool EnAttente { get; set; }
         /// <summary>Vente en attente reprise : elle est remplacée par celle-ci.</summary>
         public int? VenteEnAttenteId { get; set; }
+        /// <summary>Table (RESTO_TABLE) de la commande en service à table ; null au comptoir.</summary>
+        public int? TableId { get; set; }
         public List<VenteSaisieLigne> Lignes { get; set; } = new List<VenteSaisieLigne>();
         /// <summary>mode, montant, avance, reste (partie à crédit), banque, titulaire, numéros…</summary>
         public List<PAIEMENT> Paiements { get; set; } = new List<PAIEMENT>();

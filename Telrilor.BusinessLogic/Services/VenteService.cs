@@ -68,6 +68,7 @@ namespace Telrilor.BusinessLogic.Services
                     netApayer = totaux.Net,
                     currentComment = saisie.Commentaire,
                     state = saisie.EnAttente ? 3 : 0,
+                    fk_table = saisie.TableId,
                     user_create = _user.Name,
                     date_create = now,
                     date_vente = now

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop;
@@ -55,34 +54,39 @@ namespace Telrilor.Caisse.Tests
         }
 
         [Fact]
-        public void A_parked_order_occupies_its_table_until_paid()
+        public void An_order_parked_on_a_table_occupies_it_until_paid()
         {
             using (TestDb.Create())
             using (var ctx = AppDbContextFactory.Create())
             {
+                ctx.Database.ExecuteSqlCommand("INSERT INTO TIER(id, nom) VALUES (19, 'Passager'); INSERT INTO CAISSE(id, FK_POINT_VENTE) VALUES (1, 1);" +
+                    "INSERT INTO PRODUIT(id, libelle, prix_vente) VALUES (1, 'Plat', 10), (2, 'Café', 2.5);");
+                var user = new DesktopCurrentUser();
+                var codes = new CodeService(ctx);
+                var ventes = new VenteService(ctx, user, new StockService(ctx, user, new ParametreService(ctx), codes), new CreanceService(ctx, user), codes);
+                int journal = new JournalService(ctx).OpenSessionAsync(1, 0m, "caissier").Value.id;
                 var svc = Service(ctx);
                 svc.GenerateTables(2);
                 int tableId = svc.GetTables()[1].Id;
-                var v = new VENTE { fk_journal = 1, FK_CLIENT = 19, state = 3, fk_table = tableId, total = 12.5m, netApayer = 12.5m, date_create = DateTime.Now, date_vente = DateTime.Now };
-                v.Articles.Add(new Article { FK_PRODUIT = 1, prix = 5m, quantite = 2m, montant = 10m, date_create = DateTime.Now });
-                v.Articles.Add(new Article { FK_PRODUIT = 2, prix = 2.5m, quantite = 1m, montant = 2.5m, date_create = DateTime.Now });
-                v.Articles.Add(new Article { FK_PRODUIT = 3, prix = 4m, quantite = 1m, montant = 4m, state = 2, date_create = DateTime.Now });
-                ctx.Set<VENTE>().Add(v);
-                ctx.SaveChanges();
+                var commande = new VenteSaisie { JournalId = journal, TableId = tableId, EnAttente = true };
+                commande.Lignes.Add(new VenteSaisieLigne { ProduitId = 1, Prix = 10m, Quantite = 1m });
+                commande.Lignes.Add(new VenteSaisieLigne { ProduitId = 2, Prix = 2.5m, Quantite = 2m });
+                var parked = ventes.Enregistrer(commande);
+                Assert.True(parked.Success, parked.Message);
 
                 var t = svc.GetTables().Single(x => x.Id == tableId);
-                Assert.True(t.IsOccupied);
-                Assert.Equal(v.id, t.VenteId);
-                Assert.Equal(12.5m, t.Amount);
-                Assert.Equal(2, t.ArticleCount);
+                Assert.Equal((true, parked.Value.id, 15m, 2), (t.IsOccupied, t.VenteId, t.Amount, t.ArticleCount));
                 Assert.False(svc.GetTables()[0].IsOccupied);
                 Assert.False(svc.DeleteTable(tableId).Success);
 
-                v.state = 0;
-                ctx.SaveChanges();
+                commande.EnAttente = false;
+                commande.VenteEnAttenteId = t.VenteId;
+                commande.Paiements.Add(new PAIEMENT { mode = ModePaiement.Caisse, montant = 15m, avance = 15m });
+                var paid = ventes.Enregistrer(commande);
+                Assert.True(paid.Success, paid.Message);
+                Assert.Equal(tableId, paid.Value.fk_table);
                 t = svc.GetTables().Single(x => x.Id == tableId);
-                Assert.False(t.IsOccupied);
-                Assert.Equal(0m, t.Amount);
+                Assert.Equal((false, 0m, 0), (t.IsOccupied, t.Amount, t.ArticleCount));
                 Assert.True(svc.DeleteTable(tableId).Success);
             }
         }
