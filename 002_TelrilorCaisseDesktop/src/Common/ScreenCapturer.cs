@@ -167,7 +167,7 @@ namespace Telrilor.Caisse.Desktop.Common
                 new Screen("31_OuvertureSession", () => new OuvertureSessionWindow(1, "admin")),
                 new Screen("32_ClotureSession", () => new ClotureSessionWindow(1, "admin", true)),
                 new Screen("33_VentesEnAttente", () => new StandByListWindow(1)),
-                new Screen("34_ListeJournee", () => new FrmListeWindow(1, 1, isToday: true)),
+                new Screen("34_ListeJournee", () => new FrmListeWindow(1, 1, isAdminLimit: true)),
                 new Screen("35_Clients", () => new FrmClientsWindow()),
                 new Screen("36_AjoutClient", () => new FrmAddClientWindow()),
                 new Screen("37_ApercuTicket", () => new TicketPreviewWindow("Aperçu ticket",
@@ -360,11 +360,11 @@ namespace Telrilor.Caisse.Desktop.Common
             {
                 if (n >= count) break;
                 if (first == null) first = p;
-                vm.AddItemCommand.Execute(p);
+                vm.AddItemCommand.Execute(p.Id);
                 n++;
             }
             // Un doublon met en évidence la quantité > 1 dans le panier.
-            if (first != null) vm.AddItemCommand.Execute(first);
+            if (first != null) vm.AddItemCommand.Execute(first.Id);
         }
 
         /// <summary>

@@ -35,9 +35,9 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 NumeroText.Text = _ligne.Numero.ToString(CultureInfo.CurrentCulture);
                 // Shown in the current culture, possibly with a comma; TryParseDecimal turns that
                 // comma back into a point so the value reads again unchanged.
-                QuantiteBox.Text = _ligne.Quantite.ToString("0.##", CultureInfo.CurrentCulture);
+                QuantiteBox.Text = _ligne.Quantite.ToString("0.###", CultureInfo.CurrentCulture);
                 PrixBox.Text = _ligne.Prix.ToString("0.000", CultureInfo.CurrentCulture);
-                RemiseBox.Text = _ligne.RemisePct.ToString("0.##", CultureInfo.CurrentCulture);
+                RemiseBox.Text = _ligne.RemisePct.ToString("0.###", CultureInfo.CurrentCulture);
             }
 
             QuantiteBox.Focus();
