@@ -339,7 +339,9 @@ namespace Telrilor.Caisse.Desktop.ViewModels
 
         private void Payer(string mode)
         {
-            if (!CheckJour() || Lignes.Count == 0 || ResteAPayer <= 0m) return;
+            if (!CheckJour() || Lignes.Count == 0) return;
+            // Lines taken off after a payment can leave nothing to pay: the sale is then settled as it stands.
+            if (ResteAPayer <= 0m) { if (Paiements.Count > 0) Encaisser(); return; }
             if (mode == ModePaiement.Credit && ClientId == CaisseStore.Passager)
             {
                 Erreur("Un paiement à crédit demande un client : choisissez-le d’abord.");
@@ -396,19 +398,24 @@ namespace Telrilor.Caisse.Desktop.ViewModels
                 if (r != null) Erreur(r.Message);
                 return;
             }
-            string error;
-            if (ImpressionAuPaiement() && !ThermalPrinter.PrintTicket(r.Value.id, null, out error))
+            string error, printer;
+            if (ImpressionAuPaiement(out printer) && !ThermalPrinter.PrintTicket(r.Value.id, printer, out error))
                 Erreur("Ticket non imprimé : " + error);
             if (Paiements.Any(p => p.Mode == ModePaiement.Caisse))
                 ThermalPrinter.OpenCashDrawer(null, out error);
             NouvelleVente();
         }
 
-        /// <summary>PRINT_ON_PAY: blank, "0" or "false" means no ticket on payment.</summary>
-        private bool ImpressionAuPaiement()
+        /// <summary>
+        /// PRINT_ON_PAY: blank, "0" or "false" prints no ticket; "1" or "true" prints on the configured
+        /// printer; any other value names the printer (PrintTicket's printerName).
+        /// </summary>
+        private bool ImpressionAuPaiement(out string printer)
         {
             var v = (Settings.PrintOnPay ?? "").Trim();
-            return v.Length > 0 && v != "0" && !v.Equals("false", StringComparison.OrdinalIgnoreCase);
+            bool oui = v == "1" || v.Equals("true", StringComparison.OrdinalIgnoreCase);
+            printer = oui ? null : v;
+            return oui || (v.Length > 0 && v != "0" && !v.Equals("false", StringComparison.OrdinalIgnoreCase));
         }
 
         private Telrilor.BusinessLogic.Results.OperationResult<Telrilor.Models.VENTE> Enregistrer(bool enAttente)
