@@ -60,6 +60,22 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
             }
         }
 
+        /// <summary>PRINT_ON_PAY : vide, "0" ou "false" = pas de ticket au paiement.</summary>
+        public static bool ImpressionAuto(string printOnPay)
+        {
+            var v = (printOnPay ?? "").Trim();
+            return v.Length > 0 && v != "0" && !v.Equals("false", System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Impression automatique du ticket (bouton de la barre) : écrit PRINT_ON_PAY et renvoie la valeur écrite.</summary>
+        public static string SetImpressionAuto(bool oui)
+        {
+            string v = oui ? "1" : "0";
+            using (var db = AppDbContextFactory.Create())
+                new ParametreService(db).SetString("PRINT_ON_PAY", v);
+            return v;
+        }
+
         /// <summary>Tile colour, read back by CatalogLoader.LoadSettingsAsync.</summary>
         public static void SetCouleur(int produitId, string hex)
         {

@@ -1,12 +1,19 @@
 using System.Configuration;
+using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Telrilor.Caisse.Desktop.Common;
+using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Caisse.Desktop.Infrastructure.SqliteDev;
 using Telrilor.Caisse.Desktop.Localization;
+using Telrilor.Caisse.Desktop.ViewModels;
+using Telrilor.Caisse.Desktop.Views.Auth;
+using Telrilor.Caisse.Desktop.Views.Dashboard;
+using Telrilor.Caisse.Desktop.Views.Journal;
 using Telrilor.Caisse.Desktop.Views.Modales;
+using Telrilor.Caisse.Desktop.Views.Setup;
 
 namespace Telrilor.Caisse.Desktop.Views.Shell
 {
@@ -15,6 +22,108 @@ namespace Telrilor.Caisse.Desktop.Views.Shell
         public TopbarView()
         {
             InitializeComponent();
+            Loaded += (_, __) => Refresh();
+            ThemeManager.ThemeChanged += Refresh;
+        }
+
+        private MainViewModel Vm { get { return DataContext as MainViewModel; } }
+
+        /// <summary>État de la session, utilisateur, thème et impression automatique.</summary>
+        private void Refresh()
+        {
+            var vm = Vm;
+            bool ouvert = vm != null && vm.IsJourOuvert;
+            SessionText.Text = ouvert ? Strings.Topbar_EnCours : string.Empty;
+            OuvertureButton.IsEnabled = vm != null && !ouvert;
+            ClotureButton.IsEnabled = ouvert;
+            SalesListButton.IsEnabled = ouvert;
+            UserMenu.Header = UserSession.DisplayName ?? UserSession.UserName;
+            ThemeButton.Content = ThemeManager.IsDark ? "☀" : "☾";
+            ThemeButton.ToolTip = ThemeManager.IsDark ? Strings.Topbar_ThemeLightTooltip : Strings.Topbar_ThemeDarkTooltip;
+            AutoPrintToggle.IsChecked = vm != null && CaisseStore.ImpressionAuto(vm.Settings.PrintOnPay);
+        }
+
+        private void Ouverture_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = Vm;
+            if (vm == null) return;
+            var dlg = new OuvertureSessionWindow(vm.CaisseId, UserSession.UserName) { Owner = Window.GetWindow(this) };
+            if (dlg.ShowDialog() == true && dlg.OpenedJournalId.HasValue) vm.ReloadCatalog();
+            vm.RefreshJournal();
+            Refresh();
+        }
+
+        private void Cloture_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = Vm;
+            if (vm == null || !vm.JournalId.HasValue) return;
+            new ClotureSessionWindow(vm.JournalId.Value, UserSession.UserName, UserSession.IsAdmin) { Owner = Window.GetWindow(this) }.ShowDialog();
+            vm.RefreshJournal();
+            Refresh();
+        }
+
+        private void SalesList_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = Vm;
+            if (vm == null || !vm.JournalId.HasValue) return;
+            new FrmListeWindow(vm.JournalId.Value, vm.CaisseId, isAdminLimit: !UserSession.IsAdmin) { Owner = Window.GetWindow(this) }.ShowDialog();
+        }
+
+        private void Dashboard_Click(object sender, RoutedEventArgs e)
+        {
+            new DashboardWindow { Owner = Window.GetWindow(this) }.ShowDialog();
+        }
+
+        private void Journaux_Click(object sender, RoutedEventArgs e)
+        {
+            new JournalHistoryWindow { Owner = Window.GetWindow(this) }.ShowDialog();
+        }
+
+        private void Parametrage_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = Vm;
+            if (vm == null) return;
+            var dlg = new SettingsWindow(vm) { Owner = Window.GetWindow(this) };
+            dlg.ShowDialog();
+            if (dlg.RestartRequested)
+            {
+                Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location);
+                Application.Current.Shutdown();
+                return;
+            }
+            Refresh();
+        }
+
+        private void Theme_Click(object sender, RoutedEventArgs e)
+        {
+            ThemeManager.Toggle();
+        }
+
+        private void AutoPrint_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = Vm;
+            if (vm == null) return;
+            vm.Settings.PrintOnPay = CaisseStore.SetImpressionAuto(AutoPrintToggle.IsChecked == true);
+        }
+
+        private void Lock_Click(object sender, RoutedEventArgs e)
+        {
+            new LoginWindow(true) { Owner = Window.GetWindow(this) }.ShowDialog();
+            Refresh();
+        }
+
+        /// <summary>Déconnexion : la session est vidée, puis une nouvelle connexion est demandée.</summary>
+        private void Logout_Click(object sender, RoutedEventArgs e)
+        {
+            UserSession.Clear();
+            var owner = Window.GetWindow(this);
+            if (new LoginWindow(false) { Owner = owner }.ShowDialog() != true
+                || (UserSession.MustChangePin && new ChangePinWindow(forced: true) { Owner = owner }.ShowDialog() != true))
+            {
+                Application.Current.Shutdown();
+                return;
+            }
+            Refresh();
         }
 
         private void ChangePin_Click(object sender, RoutedEventArgs e)
