@@ -350,7 +350,18 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
                 libelle TEXT,
                 col INTEGER NOT NULL DEFAULT -1,
                 row INTEGER NOT NULL DEFAULT -1,
-                is_counter BIT NOT NULL DEFAULT 0)"
+                is_counter BIT NOT NULL DEFAULT 0)",
+
+            // Audit log (AuditService, parameterised SQL; not in the EF model).
+            @"CREATE TABLE IF NOT EXISTS AUDIT_LOG (
+                id INTEGER PRIMARY KEY AUTOINCREMENT,
+                date_action DATETIME,
+                action TEXT,
+                entity TEXT,
+                entity_id INTEGER,
+                user_name TEXT,
+                user_id TEXT,
+                details TEXT)"
         };
     }
 }
