@@ -6,7 +6,9 @@ using Telrilor.Caisse.Desktop.Common;
 using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Caisse.Desktop.Localization;
 using Telrilor.Caisse.Desktop.ViewModels;
+using Telrilor.Caisse.Desktop.Views.Catalog;
 using Telrilor.Caisse.Desktop.Views.Modales;
+using Telrilor.Caisse.Desktop.Views.Users;
 using Telrilor.Models;
 
 namespace Telrilor.Caisse.Desktop.Views.Setup
@@ -250,6 +252,28 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
                 DialogResult = true;
                 Close();
             }
+        }
+
+        private void Users_Click(object sender, RoutedEventArgs e)
+        {
+            new UserManagementWindow { Owner = this }.ShowDialog();
+        }
+
+        private void Catalog_Click(object sender, RoutedEventArgs e)
+        {
+            new CatalogManagementWindow { Owner = this }.ShowDialog();
+            // La caisse relit son catalogue pour montrer les produits modifiés.
+            (DataContext as MainViewModel)?.ReloadCatalog();
+        }
+
+        private void Shortcuts_Click(object sender, RoutedEventArgs e)
+        {
+            new ConfigShortcutWindow(DataContext as MainViewModel) { Owner = this }.ShowDialog();
+        }
+
+        private void TablePlan_Click(object sender, RoutedEventArgs e)
+        {
+            new TablePlanWindow { Owner = this }.ShowDialog();
         }
 
         private void Printer_Click(object sender, RoutedEventArgs e)
