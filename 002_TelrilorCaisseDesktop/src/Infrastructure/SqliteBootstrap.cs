@@ -343,6 +343,15 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
             @"CREATE TABLE IF NOT EXISTS STAToSALEoFLOW (
                 id INTEGER PRIMARY KEY AUTOINCREMENT)",
 
+            // Restaurant tables (TableService). col/row: place on the plan, -1 = not placed.
+            // A table's order is its parked sale (VENTE.state 3, VENTE.fk_table).
+            @"CREATE TABLE IF NOT EXISTS RESTO_TABLE (
+                id INTEGER PRIMARY KEY AUTOINCREMENT,
+                libelle TEXT,
+                col INTEGER NOT NULL DEFAULT -1,
+                row INTEGER NOT NULL DEFAULT -1,
+                is_counter BIT NOT NULL DEFAULT 0)",
+
             // Audit log (AuditService, parameterised SQL; not in the EF model).
             @"CREATE TABLE IF NOT EXISTS AUDIT_LOG (
                 id INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -352,16 +361,7 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
                 entity_id INTEGER,
                 user_name TEXT,
                 user_id TEXT,
-                details TEXT)",
-
-            // Restaurant tables (TableService). col/row: place on the plan, -1 = not placed.
-            // A table's order is its parked sale (VENTE.state 3, VENTE.fk_table).
-            @"CREATE TABLE IF NOT EXISTS RESTO_TABLE (
-                id INTEGER PRIMARY KEY AUTOINCREMENT,
-                libelle TEXT,
-                col INTEGER NOT NULL DEFAULT -1,
-                row INTEGER NOT NULL DEFAULT -1,
-                is_counter BIT NOT NULL DEFAULT 0)"
+                details TEXT)"
         };
     }
 }
