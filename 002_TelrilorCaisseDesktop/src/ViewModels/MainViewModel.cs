@@ -33,7 +33,8 @@ namespace Telrilor.Caisse.Desktop.ViewModels
         private int _clientId = CaisseStore.Passager;
         private string _clientNom = Strings.FrmClients_Passager, _commentaire;
         private decimal _remisePct, _totalBrut, _totalRemise, _totalTva, _netAPayer, _resteAPayer;
-        private int? _venteEnAttenteId;
+        private int? _venteEnAttenteId, _tableId;
+        private string _tableLibelle;
 
         public MainViewModel()
         {
@@ -56,9 +57,12 @@ namespace Telrilor.Caisse.Desktop.ViewModels
             AttenteCommand = new RelayCommand(_ => MettreEnAttente());
             StandByListCommand = new RelayCommand(_ => Reprendre());
             PayCommand = new RelayCommand(p => Payer(p as string));
+            SelectTableCommand = new RelayCommand(p => SelectTable(p as TableCardViewModel));
+            BackToTablesCommand = new RelayCommand(_ => RetourTables());
 
             ReloadCatalog();
             RefreshJournal();
+            if (AppServiceMode.IsTable) LoadTables();
         }
 
         // ---- Catalogue and settings -------------------------------------------------------------
@@ -205,6 +209,66 @@ namespace Telrilor.Caisse.Desktop.ViewModels
         public ICommand SelectTableCommand { get; set; }
         /// <summary>The tables view is shown instead of the panel and cart (table service, no table open).</summary>
         public bool ShowTables { get => _showTables; set => SetProperty(ref _showTables, value); }
+        public ICommand BackToTablesCommand { get; }
+        /// <summary>The table whose order is in the cart; null when no table is open.</summary>
+        public string TableLibelle { get => _tableLibelle; private set => SetProperty(ref _tableLibelle, value); }
+        public double PlanWidth => (Tables.Count == 0 ? 0 : Tables.Max(t => t.Col) + 1) * TableCardViewModel.CellW;
+        public double PlanHeight => (Tables.Count == 0 ? 0 : Tables.Max(t => t.Row) + 1) * TableCardViewModel.CellH;
+
+        /// <summary>Reads the tables and their open orders again; tables not placed on the plan take the free cells.</summary>
+        public void LoadTables()
+        {
+            System.Collections.Generic.List<TableInfo> list = null;
+            if (!Try(() => { using (var db = AppDbContextFactory.Create()) list = new TableService(db, new DesktopCurrentUser()).GetTables(); })) return;
+            int cols = Math.Max(6, list.Count == 0 ? 0 : list.Max(t => t.Col) + 1), cell = 0;
+            var used = new System.Collections.Generic.HashSet<int>(list.Where(t => t.Col >= 0 && t.Row >= 0).Select(t => t.Row * cols + t.Col));
+            Tables.Clear();
+            foreach (var t in list)
+            {
+                int col = t.Col, row = t.Row;
+                if (col < 0 || row < 0) { while (!used.Add(cell)) cell++; col = cell % cols; row = cell / cols; }
+                Tables.Add(new TableCardViewModel
+                {
+                    TableId = t.Id, Libelle = t.Libelle, Col = col, Row = row, IsCounter = t.IsCounter,
+                    IsOccupied = t.IsOccupied, Amount = t.Amount, ArticleCount = t.ArticleCount
+                });
+            }
+            RaisePropertyChanged(nameof(PlanWidth));
+            RaisePropertyChanged(nameof(PlanHeight));
+        }
+
+        /// <summary>Opens the table's order in the cart: its parked sale when it has one, else an empty cart.</summary>
+        private void SelectTable(TableCardViewModel t)
+        {
+            if (t == null || !CheckJour()) return;
+            int? venteId = null;
+            if (!Try(() => { using (var db = AppDbContextFactory.Create()) venteId = new TableService(db, new DesktopCurrentUser()).GetTables().FirstOrDefault(x => x.Id == t.TableId)?.VenteId; })) return;
+            NouvelleVente();
+            if (venteId != null && !Charger(venteId.Value)) return;
+            _tableId = t.TableId;
+            TableLibelle = t.Libelle;
+            ShowTables = false;
+        }
+
+        /// <summary>Parks the order on its table, which stays open, and shows the tables again.</summary>
+        private void RetourTables()
+        {
+            if (Lignes.Count > 0)
+            {
+                MettreEnAttente();
+                if (Lignes.Count > 0) return; // not parked: the cart is kept
+            }
+            FermerTable();
+        }
+
+        private void FermerTable()
+        {
+            NouvelleVente();
+            _tableId = null;
+            TableLibelle = null;
+            LoadTables();
+            ShowTables = true;
+        }
 
         // ---- Cart -----------------------------------------------------------------------------------
 
@@ -404,6 +468,7 @@ namespace Telrilor.Caisse.Desktop.ViewModels
             if (Paiements.Any(p => p.Mode == ModePaiement.Caisse))
                 ThermalPrinter.OpenCashDrawer(null, out error);
             NouvelleVente();
+            if (_tableId != null) FermerTable(); // paid: the table is free again
         }
 
         /// <summary>
@@ -424,6 +489,7 @@ namespace Telrilor.Caisse.Desktop.ViewModels
             {
                 var saisie = CaisseStore.Saisie(JournalId ?? 0, ClientId, Commentaire, RemiseGlobale(), Settings.PrixTTC,
                     Lignes, Paiements, enAttente, _venteEnAttenteId);
+                saisie.TableId = _tableId;
                 return CaisseStore.Enregistrer(saisie);
             }
             catch (Exception ex) { Erreur(ex.Message); return null; }
@@ -446,8 +512,14 @@ namespace Telrilor.Caisse.Desktop.ViewModels
             var w = new StandByListWindow(JournalId.Value);
             if (Show(w) != true || w.SelectedVenteId == null) return;
             if (Lignes.Count > 0 && !Confirm("Abandonner le ticket en cours pour reprendre la vente en attente ?")) return;
+            Charger(w.SelectedVenteId.Value);
+        }
+
+        /// <summary>Loads a parked sale into the cart; saving it replaces its parked copy.</summary>
+        private bool Charger(int venteId)
+        {
             Telrilor.Models.VENTE v = null;
-            if (!Try(() => v = CaisseStore.ChargerVente(w.SelectedVenteId.Value)) || v == null) return;
+            if (!Try(() => v = CaisseStore.ChargerVente(venteId)) || v == null) return false;
             NouvelleVente();
             foreach (var a in v.Articles)
                 Lignes.Add(new LigneVenteViewModel
@@ -460,6 +532,7 @@ namespace Telrilor.Caisse.Desktop.ViewModels
             _remisePct = v.total == 0m ? 0m : (v.remise ?? 0m) * 100m / v.total;
             _venteEnAttenteId = v.id;
             Recalculer();
+            return true;
         }
 
         // ---- Helpers ----------------------------------------------------------------------------------
