@@ -30,7 +30,7 @@ namespace Telrilor.BusinessLogic.Dashboard
 
         public DashboardSnapshot GetSnapshot(DashboardFilter f, bool isTableMode)
         {
-            var ventes = Ventes(f).Select(v => new { v.id, v.state, v.netApayer, v.date_vente, v.FK_CLIENT }).ToList();
+            var ventes = Ventes(f).Select(v => new { v.id, v.state, v.netApayer, v.date_vente, v.FK_CLIENT, v.fk_table }).ToList();
             var ok = ventes.Where(v => v.state == 0).ToList();
             var clients = Clients(ok.Select(v => v.FK_CLIENT));
             var lignes = (from a in _db.Set<Article>()
@@ -54,15 +54,26 @@ namespace Telrilor.BusinessLogic.Dashboard
                 AnnulationsMontant = ventes.Where(v => v.state == 2).Sum(v => v.netApayer),
                 EnAttenteCount = ventes.Count(v => v.state == 3),
                 EnAttenteMontant = ventes.Where(v => v.state == 3).Sum(v => v.netApayer),
-                // Tables servies / ouvertes : aucune vente ne porte encore de référence de table, elles restent à 0.
             };
+            var tables = isTableMode ? Tables() : new Dictionary<int, (string Libelle, bool Comptoir)>();
+            if (isTableMode)
+            {
+                // Service à table : ventes validées d'une table (hors comptoir) ; tables ouvertes = commandes en attente.
+                var servies = ok.Where(v => v.fk_table.HasValue && tables.TryGetValue(v.fk_table.Value, out var t) && !t.Comptoir).ToList();
+                kpis.TablesServies = servies.Count;
+                kpis.PanierMoyenTable = servies.Count == 0 ? 0m : VenteCalcul.Arrondi(servies.Sum(v => v.netApayer) / servies.Count);
+                kpis.TablesOuvertes = _db.Set<VENTE>().Where(v => v.state == 3 && v.fk_table != null).Select(v => v.fk_table.Value).Distinct().ToList()
+                    .Count(id => tables.TryGetValue(id, out var t) && !t.Comptoir);
+            }
             decimal totalPaye = paiements.Sum(p => p.montant);
             return new DashboardSnapshot
             {
                 Kpis = kpis,
                 ParProduit = Repartition(lignes, l => l.FK_PRODUIT, l => Libelle(produits, l.FK_PRODUIT).Produit, l => l.quantite, l => l.montant, l => l.FK_VENTE),
                 ParFamille = Repartition(lignes, l => Libelle(produits, l.FK_PRODUIT).Famille, l => Libelle(produits, l.FK_PRODUIT).Famille, l => l.quantite, l => l.montant, l => l.FK_VENTE),
-                ParEntite = Repartition(ok, v => v.FK_CLIENT, v => Nom(clients, v.FK_CLIENT), v => 1m, v => v.netApayer, v => v.id),
+                ParEntite = isTableMode
+                    ? Repartition(ok, v => v.fk_table ?? 0, v => v.fk_table.HasValue && tables.TryGetValue(v.fk_table.Value, out var t) ? t.Libelle : "-", v => 1m, v => v.netApayer, v => v.id)
+                    : Repartition(ok, v => v.FK_CLIENT, v => Nom(clients, v.FK_CLIENT), v => 1m, v => v.netApayer, v => v.id),
                 Paiements = paiements.GroupBy(p => p.mode ?? "?")
                     .Select(g => new PaymentModeRow { Mode = g.Key, Count = g.Count(), Montant = g.Sum(p => p.montant), Part = Pourcent(g.Sum(p => p.montant), totalPaye) })
                     .OrderByDescending(r => r.Montant).ToList(),
@@ -184,6 +195,15 @@ namespace Telrilor.BusinessLogic.Dashboard
                 EtatLabel = v.state == 0 ? "Validée" : v.state == 2 ? "Annulée" : v.state == 3 ? "En attente" : v.state.ToString(),
                 Paiements = string.Join(", ", modes.Where(m => m.FK_VENTE == v.id).Select(m => m.mode).Distinct())
             }).ToList();
+        }
+
+        private class TableRow { public long Id { get; set; } public string Libelle { get; set; } public long IsCounter { get; set; } }
+
+        /// <summary>Tables du service à table (RESTO_TABLE, hors modèle EF).</summary>
+        private Dictionary<int, (string Libelle, bool Comptoir)> Tables()
+        {
+            return _db.Database.SqlQuery<TableRow>("SELECT id AS Id, libelle AS Libelle, is_counter AS IsCounter FROM RESTO_TABLE").ToList()
+                .ToDictionary(t => (int)t.Id, t => (t.Libelle, t.IsCounter != 0));
         }
 
         // Libellés lus à part : EF changerait une jointure externe sur ces clés obligatoires en jointure interne.

@@ -1,4 +1,5 @@
 using System.Linq;
+using Telrilor.BusinessLogic.Dashboard;
 using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop;
 using Telrilor.Caisse.Desktop.Infrastructure;
@@ -78,6 +79,8 @@ namespace Telrilor.Caisse.Tests
                 Assert.Equal((true, parked.Value.id, 15m, 2), (t.IsOccupied, t.VenteId, t.Amount, t.ArticleCount));
                 Assert.False(svc.GetTables()[0].IsOccupied);
                 Assert.False(svc.DeleteTable(tableId).Success);
+                var jour = new DashboardFilter { Kind = DashboardPeriodKind.Session, JournalId = journal };
+                Assert.Equal(1, new DashboardService(ctx).GetSnapshot(jour, true).Kpis.TablesOuvertes);
 
                 commande.EnAttente = false;
                 commande.VenteEnAttenteId = t.VenteId;
@@ -87,6 +90,9 @@ namespace Telrilor.Caisse.Tests
                 Assert.Equal(tableId, paid.Value.fk_table);
                 t = svc.GetTables().Single(x => x.Id == tableId);
                 Assert.Equal((false, 0m, 0), (t.IsOccupied, t.Amount, t.ArticleCount));
+                var snap = new DashboardService(ctx).GetSnapshot(jour, true);
+                Assert.Equal((1, 15m, 0), (snap.Kpis.TablesServies, snap.Kpis.PanierMoyenTable, snap.Kpis.TablesOuvertes));
+                Assert.Equal(t.Libelle, Assert.Single(snap.ParEntite).Label);
                 Assert.True(svc.DeleteTable(tableId).Success);
             }
         }
