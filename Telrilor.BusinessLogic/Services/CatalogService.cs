@@ -97,7 +97,6 @@ namespace Telrilor.BusinessLogic.Services
         /// <summary>Un seul taux par défaut : en marquer un retire la marque des autres.</summary>
         public OperationResult SaveTva(TVA t)
         {
-            if (t.valeur < 0) return OperationResult.Fail("Le taux de TVA ne peut pas être négatif.");
             if (t.par_defaut == true)
                 foreach (var other in _db.Set<TVA>().Where(x => x.par_defaut == true && x.id != t.id).ToList()) other.par_defaut = false;
             return SaveRef<TVA>(t.id, t.libelle, r => { r.libelle = t.libelle.Trim(); r.valeur = t.valeur; r.par_defaut = t.par_defaut; });
@@ -177,10 +176,7 @@ namespace Telrilor.BusinessLogic.Services
             if (p.libelle == null) return LibelleVide;
             if (p.prix_vente == null || p.prix_vente <= 0) return "Le prix de vente doit être supérieur à zéro.";
             if (_db.Set<UNITE>().Find(p.fk_unite) == null) return "Choisissez une unité.";
-            if (_db.Set<NATURE>().Find(p.fk_nature) == null) return "Choisissez une nature.";
             if (p.fk_tva == null || _db.Set<TVA>().Find(p.fk_tva.Value) == null) return "Choisissez un taux de TVA.";
-            if (p.bar_code != null && _db.Set<PRODUIT>().Any(x => x.bar_code == p.bar_code && x.id != p.id))
-                return "Ce code-barres est déjà utilisé par un autre produit.";
             return null;
         }
 

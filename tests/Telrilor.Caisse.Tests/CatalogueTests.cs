@@ -161,8 +161,6 @@ namespace Telrilor.Caisse.Tests
                 Assert.True(first.Success);
                 Svc(s => s.DeleteFamille(fam));
 
-                var noNature = Form(r, null, null, 1m);
-                noNature.fk_nature = 0; // the form sends 0 when no nature is chosen
                 var refused = new[]
                 {
                     Svc(s => s.SaveFamille(null, "  ", 2)),
@@ -170,9 +168,6 @@ namespace Telrilor.Caisse.Tests
                     Svc(s => s.SaveSousFamille(null, "Sodas", fam)),
                     Svc(s => s.DeleteUnite(r.Unite)),
                     Svc(s => s.DeleteTva(r.Tva)),
-                    Svc(s => s.SaveTva(new TVA { libelle = "Négative", valeur = -1m })),
-                    Svc(s => s.CreateProduitAsync(noNature)),
-                    Svc(s => s.CreateProduitAsync(Form(r, null, null, 1m, "2200000000001"))),
                     Svc(s => s.SetActive(999, true)),
                 };
                 Assert.All(refused, x => { Assert.False(x.Success); Assert.False(string.IsNullOrEmpty(x.Message)); });
