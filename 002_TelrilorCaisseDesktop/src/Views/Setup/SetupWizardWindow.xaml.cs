@@ -247,7 +247,8 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (_finished) return;
+            // Hors ShowDialog (capture d'écrans), fermer ne demande rien : la question bloquerait la capture.
+            if (_finished || !System.Windows.Interop.ComponentDispatcher.IsThreadModal) return;
             e.Cancel = MessageBox.Show(this, Strings.Wizard_CancelMsg, Strings.Wizard_CancelCaption,
                 MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes;
         }
