@@ -61,7 +61,17 @@ namespace Telrilor.Caisse.Desktop.Licensing
             if (!IsOnboarded) Write(TrialStartKey, Clock().ToString("o", CultureInfo.InvariantCulture));
         }
 
+        /// <summary>État de la licence ; une base illisible ne laisse pas passer le contrôle.</summary>
         public LicenseInfo GetInfo()
+        {
+            try { return ReadInfo(); }
+            catch (Exception ex)
+            {
+                return new LicenseInfo { Kind = LicenseStatusKind.NotActivated, StatusText = "État de la licence illisible : " + ex.Message };
+            }
+        }
+
+        private LicenseInfo ReadInfo()
         {
             DateTime now = Clock();
             DateTime? lastSeen = ReadDate(LastSeenKey), trialStart = ReadDate(TrialStartKey);

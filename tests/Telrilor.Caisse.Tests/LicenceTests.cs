@@ -42,6 +42,10 @@ namespace Telrilor.Caisse.Tests
                 info = svc.GetInfo();
                 Assert.Equal(LicenseStatusKind.Tampered, info.Kind);
                 Assert.False(info.IsOperational);
+
+                // An unreadable licence store does not let the program through.
+                Telrilor.Caisse.Desktop.Infrastructure.SqliteBootstrap.DatabasePath = "/proc/no-such-dir/caisse.db";
+                Assert.False(svc.GetInfo().IsOperational);
             }
             finally { LicenseService.Clock = () => DateTime.UtcNow; }
         }
