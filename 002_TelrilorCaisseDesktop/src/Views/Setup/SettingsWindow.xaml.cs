@@ -274,6 +274,7 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
         private void TablePlan_Click(object sender, RoutedEventArgs e)
         {
             new TablePlanWindow { Owner = this }.ShowDialog();
+            (DataContext as MainViewModel)?.LoadTables();
         }
 
         private void Printer_Click(object sender, RoutedEventArgs e)
