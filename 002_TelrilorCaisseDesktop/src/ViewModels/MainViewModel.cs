@@ -480,7 +480,7 @@ namespace Telrilor.Caisse.Desktop.ViewModels
             var v = (Settings.PrintOnPay ?? "").Trim();
             bool oui = v == "1" || v.Equals("true", StringComparison.OrdinalIgnoreCase);
             printer = oui ? null : v;
-            return oui || (v.Length > 0 && v != "0" && !v.Equals("false", StringComparison.OrdinalIgnoreCase));
+            return CaisseStore.ImpressionAuto(v);
         }
 
         private Telrilor.BusinessLogic.Results.OperationResult<Telrilor.Models.VENTE> Enregistrer(bool enAttente)
