@@ -30,7 +30,7 @@ namespace Telrilor.BusinessLogic.Dashboard
 
         public DashboardSnapshot GetSnapshot(DashboardFilter f, bool isTableMode)
         {
-            var ventes = Ventes(f).Select(v => new { v.id, v.state, v.netApayer, v.date_vente, v.FK_CLIENT, v.fk_table }).ToList();
+            var ventes = Ventes(f).Select(v => new { v.id, v.state, v.netApayer, v.tva, v.date_vente, v.FK_CLIENT, v.fk_table }).ToList();
             var ok = ventes.Where(v => v.state == 0).ToList();
             var clients = Clients(ok.Select(v => v.FK_CLIENT));
             var lignes = (from a in _db.Set<Article>()
@@ -43,11 +43,14 @@ namespace Telrilor.BusinessLogic.Dashboard
                              where v.state == 0 && p.state != 2
                              select new { p.mode, p.montant }).ToList();
 
-            decimal ca = ok.Sum(v => v.netApayer);
+            bool ttc = new ParametreService(_db).IsPrixTtc();
+            // Prix HT : le net comprend la TVA ajoutée ; le CA et les paniers moyens sont hors taxe, comme leur libellé.
+            Func<decimal, decimal?, decimal> caVente = (net, tva) => ttc ? net : net - (tva ?? 0m);
+            decimal ca = ok.Sum(v => caVente(v.netApayer, v.tva));
             var kpis = new DashboardKpis
             {
                 CaEncaisse = ca,
-                CaBasis = new ParametreService(_db).IsPrixTtc() ? "TTC" : "HT",
+                CaBasis = ttc ? "TTC" : "HT",
                 Tickets = ok.Count,
                 PanierMoyen = ok.Count == 0 ? 0m : VenteCalcul.Arrondi(ca / ok.Count),
                 AnnulationsCount = ventes.Count(v => v.state == 2),
@@ -61,7 +64,7 @@ namespace Telrilor.BusinessLogic.Dashboard
                 // Service à table : ventes validées d'une table (hors comptoir) ; tables ouvertes = commandes en attente.
                 var servies = ok.Where(v => v.fk_table.HasValue && tables.TryGetValue(v.fk_table.Value, out var t) && !t.Comptoir).ToList();
                 kpis.TablesServies = servies.Count;
-                kpis.PanierMoyenTable = servies.Count == 0 ? 0m : VenteCalcul.Arrondi(servies.Sum(v => v.netApayer) / servies.Count);
+                kpis.PanierMoyenTable = servies.Count == 0 ? 0m : VenteCalcul.Arrondi(servies.Sum(v => caVente(v.netApayer, v.tva)) / servies.Count);
                 kpis.TablesOuvertes = _db.Set<VENTE>().Where(v => v.state == 3 && v.fk_table != null).Select(v => v.fk_table.Value).Distinct().ToList()
                     .Count(id => tables.TryGetValue(id, out var t) && !t.Comptoir);
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Telrilor.BusinessLogic.Dashboard;
+using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Models;
 using Xunit;
@@ -65,7 +66,7 @@ namespace Telrilor.Caisse.Tests
         {
             using (TestDb.Create())
             {
-                var (a, b, _) = Seed();
+                var (a, b, v2) = Seed();
                 // Session filter, dates opened to the widest span as the view model sends them.
                 var s = Snapshot(new DashboardFilter { Kind = DashboardPeriodKind.Session, JournalId = a, From = DateTime.MinValue, To = DateTime.MaxValue });
                 var k = s.Kpis;
@@ -91,6 +92,16 @@ namespace Telrilor.Caisse.Tests
                 Assert.True(vide.IsEmpty);
                 Assert.Empty(vide.ParProduit);
                 Assert.Empty(vide.ParSession);
+
+                // Prix HT: revenue and average basket leave out the VAT that the net includes.
+                using (var ctx = AppDbContextFactory.Create())
+                {
+                    new ParametreService(ctx).SetString(ParametreService.KeyPrixTtc, "false");
+                    ctx.Set<VENTE>().Find(v2).tva = 1.5m;
+                    ctx.SaveChanges();
+                }
+                var ht = Snapshot(new DashboardFilter { Kind = DashboardPeriodKind.Session, JournalId = a, From = DateTime.MinValue, To = DateTime.MaxValue }).Kpis;
+                Assert.Equal(("HT", 23.5m, 11.75m), (ht.CaBasis, ht.CaEncaisse, ht.PanierMoyen));
             }
         }
 

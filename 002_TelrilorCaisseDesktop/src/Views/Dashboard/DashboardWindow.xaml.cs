@@ -1,7 +1,11 @@
 namespace Telrilor.Caisse.Desktop.Views.Dashboard;
 
+using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using Telrilor.BusinessLogic.Dashboard;
 using Telrilor.Caisse.Desktop.ViewModels;
 using Localization = Telrilor.Caisse.Desktop.Localization;
 
@@ -35,4 +39,12 @@ public partial class DashboardWindow : Window
             this._vm.LoadSalesPage(false);
         }
     }
+}
+
+/// <summary>Colonne Sévérité des écarts de caisse : les libellés du CSV et du rapport imprimé.</summary>
+public class SeverityLabelConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value is CashSeverity s ? DashboardViewModel.SeverityLabel(s) : "";
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
 }
