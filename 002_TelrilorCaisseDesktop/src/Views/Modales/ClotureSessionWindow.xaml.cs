@@ -147,7 +147,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             if (!TryGetCompte(out var compte))
             {
                 EcartText.Text = "—";
-                EcartText.Foreground = System.Windows.Media.Brushes.Black;
+                EcartText.Foreground = (System.Windows.Media.Brush)FindResource("TelrilorInkBrush");
                 VariancePanel.Visibility = Visibility.Collapsed;
                 UpdateClotureButtonState();
                 return;

@@ -54,16 +54,15 @@ namespace Telrilor.Caisse.Desktop.Views.ProductPanel
 
             if (_vm == null || _vm.Familles == null) return;
 
-            // A missing style resource yields null, and the buttons fall back to the default look.
-            var style = TryFindResource("FamilleTabButtonStyle") as Style;
             foreach (var fam in _vm.Familles)
             {
                 var btn = new Button
                 {
-                    Style = style,
                     Content = fam.Libelle,
                     DataContext = fam,
                 };
+                // The style follows the theme; a missing style resource leaves the default look.
+                btn.SetResourceReference(StyleProperty, "FamilleTabButtonStyle");
                 btn.Click += Tab_Click;
                 _tabs.Add(new KeyValuePair<FamilleViewModel, Button>(fam, btn));
                 TabStrip.Children.Add(btn);
