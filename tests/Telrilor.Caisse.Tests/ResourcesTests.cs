@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Telrilor.Caisse.Desktop.Common;
 using Telrilor.Caisse.Desktop.Localization;
 using Xunit;
 
@@ -50,6 +51,31 @@ namespace Telrilor.Caisse.Tests
                 string.Format(text, Enumerable.Range(0, expected).Select(i => (object)("<" + i + ">")).ToArray());
             }
             Assert.Contains("7", string.Format(Strings.License_ExpiryAlertTrial, 7));
+        }
+
+        [Fact]
+        public void Each_language_that_Settings_offers_is_translated_with_the_French_placeholders()
+        {
+            string Placeholders(string text) => string.Join(" ", Regex.Matches(text, @"\{[^{}]*\}").Select(m => m.Value).OrderBy(v => v));
+            var saved = CultureInfo.CurrentUICulture;
+            using (TestDb.Create())
+            {
+                try
+                {
+                    LocalizationManager.Apply(LocalizationManager.DefaultLang);
+                    var french = Keys().ToDictionary(p => p.Name, p => (string)p.GetValue(null));
+                    foreach (var code in LocalizationManager.SupportedCodes.Where(c => c != LocalizationManager.DefaultLang))
+                    {
+                        // As Settings saves the choice and the next start applies it.
+                        LocalizationManager.Persist(code);
+                        LocalizationManager.ApplyStartupCulture();
+                        Assert.NotEqual(french["Common_Cancel"], Strings.Common_Cancel);
+                        foreach (var p in Keys())
+                            Assert.True(Placeholders(french[p.Name]) == Placeholders((string)p.GetValue(null)), code + " " + p.Name);
+                    }
+                }
+                finally { CultureInfo.CurrentUICulture = saved; }
+            }
         }
 
         [Fact]
