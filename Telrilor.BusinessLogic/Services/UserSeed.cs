@@ -7,7 +7,7 @@ namespace Telrilor.BusinessLogic.Services
 {
     /// <summary>
     /// Rôles "Administrateur" et "Chocolatier" et, tant qu'aucun administrateur actif n'existe, le
-    /// compte "admin" (PIN 1234 en clair, à changer à la première connexion). Idempotent.
+    /// compte "admin" (PIN 1234, haché, à changer à la première connexion). Idempotent.
     /// </summary>
     public static class UserSeed
     {
@@ -38,7 +38,7 @@ namespace Telrilor.BusinessLogic.Services
                     Id = Guid.NewGuid().ToString(),
                     UserName = AdminUserName,
                     NomComplet = "Administrateur",
-                    PIN = AdminPin,
+                    PIN = UserService.HashPin(AdminPin),
                     have_to_change_pin = true
                 };
                 ctx.Set<AspNetUser>().Add(admin);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using System.Security.Cryptography;
 using Telrilor.BusinessLogic.Abstractions;
 using Telrilor.BusinessLogic.Results;
 using Telrilor.Models;
@@ -35,8 +36,8 @@ namespace Telrilor.BusinessLogic.Services
     }
 
     /// <summary>
-    /// Comptes de la caisse (AspNetUsers, rôles dans AspNetRoles/AspNetUserRoles, PIN en clair comme
-    /// le comparent le login et le changement de PIN ; Status 0 actif, 1 inactif). Réservé aux
+    /// Comptes de la caisse (AspNetUsers, rôles dans AspNetRoles/AspNetUserRoles, PIN haché par
+    /// HashPin et vérifié par PinMatches ; Status 0 actif, 1 inactif). Réservé aux
     /// administrateurs ; en mode connecté les comptes sont en lecture seule.
     /// </summary>
     public class UserService
@@ -90,7 +91,7 @@ namespace Telrilor.BusinessLogic.Services
                 NomComplet = m.NomComplet.Trim(),
                 Email = m.Email,
                 Fonction = m.Fonction,
-                PIN = m.Pin,
+                PIN = HashPin(m.Pin),
                 Status = 0,
                 have_to_change_pin = mustChangePin
             };
@@ -131,7 +132,7 @@ namespace Telrilor.BusinessLogic.Services
             var u = Find(userId);
             var refus = CheckWrite() ?? (u == null ? Introuvable : null) ?? CheckPin(pin);
             if (refus != null) return OperationResult.Fail(refus);
-            u.PIN = pin;
+            u.PIN = HashPin(pin);
             u.have_to_change_pin = true;
             _db.SaveChanges();
             return OperationResult.Ok("PIN réinitialisé.");
@@ -145,6 +146,39 @@ namespace Telrilor.BusinessLogic.Services
             u.Status = active ? 0 : 1;
             _db.SaveChanges();
             return OperationResult.Ok(active ? "Compte activé." : "Compte désactivé.");
+        }
+
+        private const string PinPrefix = "pbkdf2$";
+
+        /// <summary>PIN salé et dérivé (PBKDF2-SHA256) : "pbkdf2$sel$empreinte", en base 64.</summary>
+        public static string HashPin(string pin)
+        {
+            var salt = new byte[16];
+            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(salt);
+            return PinPrefix + Convert.ToBase64String(salt) + "$" + Convert.ToBase64String(DerivePin(pin, salt));
+        }
+
+        /// <summary>Vrai si le PIN saisi correspond au PIN stocké ; un PIN stocké en clair par un fichier
+        /// plus ancien se compare tel quel.</summary>
+        public static bool PinMatches(string stored, string pin)
+        {
+            if (stored == null || pin == null) return false;
+            if (!stored.StartsWith(PinPrefix, StringComparison.Ordinal)) return stored == pin;
+            var parts = stored.Substring(PinPrefix.Length).Split('$');
+            byte[] expected = Convert.FromBase64String(parts[1]);
+            byte[] actual = DerivePin(pin, Convert.FromBase64String(parts[0]));
+            int diff = expected.Length ^ actual.Length;
+            for (int i = 0; i < Math.Min(expected.Length, actual.Length); i++) diff |= expected[i] ^ actual[i];
+            return diff == 0;
+        }
+
+        private static byte[] DerivePin(string pin, byte[] salt)
+        {
+#if NETFRAMEWORK
+            using (var kdf = new Rfc2898DeriveBytes(pin, salt, 100000, HashAlgorithmName.SHA256)) return kdf.GetBytes(32);
+#else
+            return Rfc2898DeriveBytes.Pbkdf2(pin, salt, 100000, HashAlgorithmName.SHA256, 32);
+#endif
         }
 
         private const string Introuvable = "Utilisateur introuvable.";

@@ -98,7 +98,7 @@ namespace Telrilor.Caisse.Tests
                     // LoginWindow.Apply_Click: PIN, active account, admin role; no default "admin" account beside it.
                     var user = ctx.Set<AspNetUser>().Single();
                     Assert.Equal(("sami", "Sami Ben Ali", false), (user.UserName, user.NomComplet, user.have_to_change_pin));
-                    Assert.True(ctx.Set<AspNetUser>().Any(u => u.Id == user.Id && u.PIN == "4321" && u.Status == 0));
+                    Assert.True(user.Status == 0 && UserService.PinMatches(user.PIN, "4321") && user.PIN != "4321");
                     var roleDefs = ctx.Set<AspNetRole>();
                     Assert.True(ctx.Set<AspNetUserRole>().Any(ur => ur.UserId == user.Id && roleDefs.Any(x => x.Id == ur.RoleId && x.Name == "Administrateur")));
                     Assert.Equal("Chez Sami", ctx.Set<GENERAL_PARAMS>().Single().business_name);

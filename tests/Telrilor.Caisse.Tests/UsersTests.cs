@@ -35,11 +35,11 @@ namespace Telrilor.Caisse.Tests
             }
         }
 
-        // LoginWindow.Apply_Click: the same query through the entities.
+        // LoginWindow.Apply_Click: the active account's stored PIN, checked by UserService.PinMatches.
         private static bool PinAccepted(string id, string pin)
         {
             using (var db = AppDbContextFactory.Create())
-                return db.Set<AspNetUser>().Any(u => u.Id == id && u.PIN == pin && u.Status == 0);
+                return UserService.PinMatches(db.Set<AspNetUser>().Where(u => u.Id == id && u.Status == 0).Select(u => u.PIN).FirstOrDefault(), pin);
         }
 
         [Fact]
@@ -70,6 +70,16 @@ namespace Telrilor.Caisse.Tests
                 }
                 Assert.True(PinAccepted(admin.Id, "1234"));
                 Assert.False(PinAccepted(admin.Id, "0000"));
+                using (var db = AppDbContextFactory.Create())
+                {
+                    // The PIN is stored hashed; a PIN left in clear by an older file still signs in.
+                    var stored = db.Set<AspNetUser>().Single();
+                    Assert.NotEqual("1234", stored.PIN);
+                    stored.PIN = "5555";
+                    db.SaveChanges();
+                }
+                Assert.True(PinAccepted(admin.Id, "5555"));
+                Assert.False(PinAccepted(admin.Id, "1234"));
 
                 int Count()
                 {
@@ -109,7 +119,8 @@ namespace Telrilor.Caisse.Tests
                 using (var db = AppDbContextFactory.Create())
                 {
                     var u = db.Set<AspNetUser>().Single(x => x.UserName == "lina");
-                    Assert.Equal("9876", u.PIN);
+                    Assert.True(UserService.PinMatches(u.PIN, "9876"));
+                    Assert.NotEqual("9876", u.PIN);
                     Assert.True(u.have_to_change_pin);
                 }
             }

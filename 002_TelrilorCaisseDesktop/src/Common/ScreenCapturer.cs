@@ -459,6 +459,7 @@ namespace Telrilor.Caisse.Desktop.Common
             {
                 Interval = TimeSpan.FromMilliseconds(CaptureDelayMs)
             };
+            bool saved = false;
             timer.Tick += (s, e) =>
             {
                 timer.Stop();
@@ -466,6 +467,7 @@ namespace Telrilor.Caisse.Desktop.Common
                 {
                     w.UpdateLayout();
                     Save(w, path);
+                    saved = true;
                 }
                 finally
                 {
@@ -482,6 +484,10 @@ namespace Telrilor.Caisse.Desktop.Common
             w.Show();
             timer.Start();
             Dispatcher.PushFrame(frame);
+            // A window that closed itself before the delay stops its timer here, so no stale tick
+            // closes the next screen, and counts as a failed capture.
+            timer.Stop();
+            if (!saved) throw new InvalidOperationException("fenêtre fermée avant la capture.");
         }
 
         private static void Save(Window w, string path)

@@ -260,6 +260,8 @@ namespace Telrilor.Caisse.Desktop.Devices
                     doc.DocumentName = string.IsNullOrWhiteSpace(title) ? "Telrilor Ticket" : title;
                     if (!string.IsNullOrWhiteSpace(config.TargetPrinter))
                         doc.PrinterSettings.PrinterName = config.TargetPrinter;
+                    // Same copy rule as the ESC/POS path: a value outside 1..3 gives one copy.
+                    doc.PrinterSettings.Copies = (short)((config.Copies >= 1 && config.Copies <= 3) ? config.Copies : 1);
                     // This check happens before any drawing. An unknown printer name is reported
                     // as an error rather than printing to another printer.
                     if (!doc.PrinterSettings.IsValid)

@@ -436,7 +436,7 @@ namespace Telrilor.Caisse.Desktop.ViewModels
                     result = new DashboardService(ctx).GetSessionSales(sessionId, page, 50);
                 }
             }
-            catch { result = null; }
+            catch (Exception ex) { result = null; Status = "Erreur : " + ex.Message; }
 
             if (result != null)
             {
@@ -462,7 +462,7 @@ namespace Telrilor.Caisse.Desktop.ViewModels
                     lines = new DashboardService(ctx).GetVenteDetails(venteId);
                 }
             }
-            catch { lines = null; }
+            catch (Exception ex) { lines = null; Status = "Erreur : " + ex.Message; }
             foreach (var d in lines ?? new List<VenteDetailRow>()) VenteDetails.Add(d);
         }
 

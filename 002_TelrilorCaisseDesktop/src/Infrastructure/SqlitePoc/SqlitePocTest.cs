@@ -1,4 +1,5 @@
 using System;
+using System.Data.Entity;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.Linq;
@@ -159,9 +160,9 @@ namespace Telrilor.Caisse.Desktop.Infrastructure.SqlitePoc
                         ctx.SaveChanges();
 
                         // 6. Vérification re-lecture
-                        var reread = ctx.Ventes.FirstOrDefault(x => x.id == producedVenteId);
-                        // The counts query the database and are not served from the change
-                        // tracker; FirstOrDefault can return the tracked VENTE entity.
+                        var reread = ctx.Ventes.AsNoTracking().FirstOrDefault(x => x.id == producedVenteId);
+                        // The VENTE and the counts are read from the database, not from the change
+                        // tracker.
                         int persistedArticles = ctx.Articles.Count(x => x.FK_VENTE == producedVenteId);
                         int persistedPaiements = ctx.Paiements.Count(x => x.FK_VENTE == producedVenteId);
 

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Telrilor.BusinessLogic;
+using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop.Common;
 using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Caisse.Desktop.Localization;
@@ -239,10 +240,11 @@ namespace Telrilor.Caisse.Desktop.Views.Auth
           string legacyAdmin = "Admin";
 
           auth = db.Set<AspNetUser>()
-            .Where(u => u.Id == _selectedUser.Id && u.PIN == pin && u.Status == 0)
+            .Where(u => u.Id == _selectedUser.Id && u.Status == 0)
             .Select(u => new AuthResult
             {
               Id = u.Id,
+              Pin = u.PIN,
               UserName = u.UserName,
               NomComplet = u.NomComplet,
               HaveToChangePin = u.have_to_change_pin,
@@ -251,6 +253,7 @@ namespace Telrilor.Caisse.Desktop.Views.Auth
                                                           (r.Name == adminName || r.Name == legacyAdmin)))
             })
             .FirstOrDefault();
+          if (auth != null && !UserService.PinMatches(auth.Pin, pin)) auth = null;
         }
       }
       catch (Exception ex)
@@ -292,6 +295,7 @@ namespace Telrilor.Caisse.Desktop.Views.Auth
     private class AuthResult
     {
       public string Id { get; set; }
+      public string Pin { get; set; }
       public string UserName { get; set; }
       public string NomComplet { get; set; }
       public bool IsAdmin { get; set; }

@@ -76,7 +76,7 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
                 TvaCombo.ItemsSource = tvas;
 
                 // TVA par défaut pré-sélectionnée si c'est un nouveau produit
-                if (!_produitId.HasValue)
+                if (!(_produitId > 0))
                 {
                     var defaultTva = tvas.FirstOrDefault(t => t.par_defaut == true);
                     if (defaultTva != null) TvaCombo.SelectedValue = defaultTva.id;
@@ -179,9 +179,8 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
                 _fullImageBytes = ResizeToBytes(originalBytes, 120, 105);
                 _smallImageBytes = ResizeToBytes(originalBytes, 60, 52);
                 _imageFileName = Path.GetFileName(dlg.FileName);
-                // The type comes from the original file extension, although the stored bytes are
-                // PNG.
-                _imageMime = MimeFromExtension(Path.GetExtension(dlg.FileName));
+                // ResizeToBytes always gives PNG bytes, whatever the original file type.
+                _imageMime = "image/png";
                 _imageChanged = true;
                 // Choosing a new picture cancels an earlier removal in this session.
                 _imageRemoved = false;

@@ -85,8 +85,8 @@ public partial class JournalHistoryWindow : Window
             using var ctx = AppDbContextFactory.Create();
             sales = new DashboardService(ctx).GetAllSessionSales(journalId);
         }
-        catch { sales = new List<VenteRow>(); }
-        // Any failure while reading sales shows an empty grid rather than an error message.
+        catch (Exception ex) { sales = new List<VenteRow>(); this.StatusText.Text = Localization.Strings.Journal_Error + ex.GetBaseException().Message; }
+        // A failure while reading sales shows an empty grid and the error in the status line.
         this.SalesGrid.ItemsSource = sales;
     }
 

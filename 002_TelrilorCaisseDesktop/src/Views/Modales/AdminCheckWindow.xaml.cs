@@ -3,6 +3,7 @@ using System.Data.Entity;
 using System.Linq;
 using System.Windows;
 using Telrilor.BusinessLogic;
+using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Caisse.Desktop.Localization;
 using Telrilor.Models;
@@ -56,8 +57,9 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 using (var db = AppDbContextFactory.Create())
                 {
                     var ids = AdminRoleIds(db);
-                    ok = db.Set<AspNetUser>().Any(u => u.UserName == user && u.PIN == pin && u.Status == 0
-                                                       && u.AspNetUserRoles.Any(ur => ids.Contains(ur.RoleId)));
+                    ok = db.Set<AspNetUser>().Where(u => u.UserName == user && u.Status == 0
+                                                       && u.AspNetUserRoles.Any(ur => ids.Contains(ur.RoleId)))
+                        .Select(u => u.PIN).ToList().Any(p => UserService.PinMatches(p, pin));
                 }
             }
             catch (Exception ex) { ErrorText.Text = Strings.AdminCheck_ErreurVerification + " " + ex.Message; return; }

@@ -386,10 +386,11 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             if (error != null)
             {
                 // On failure the window stays open and both actions are re-enabled so the user can
-                // correct and retry.
-                ErrorText.Text = (isFullCancellation ? Strings.Annulation_EchecAnnulation : Strings.Annulation_EchecModification) + error;
+                // correct and retry; the message is written after RefreshApplyButtonState, which
+                // clears ErrorText.
                 CancelSaleButton.IsEnabled = true;
                 RefreshApplyButtonState();
+                ErrorText.Text = (isFullCancellation ? Strings.Annulation_EchecAnnulation : Strings.Annulation_EchecModification) + error;
                 return;
             }
 

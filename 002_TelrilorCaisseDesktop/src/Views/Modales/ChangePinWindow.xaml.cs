@@ -2,6 +2,7 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Windows;
+using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop.Common;
 using Telrilor.Caisse.Desktop.Infrastructure;
 using Telrilor.Caisse.Desktop.Localization;
@@ -14,7 +15,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
     /// d'accepter le nouveau — sécurité de base (sinon n'importe quel
     /// utilisateur connecté pourrait usurper n'importe quel autre).
     ///
-    /// Le nouveau PIN est stocké en clair dans AspNetUser.PIN.
+    /// Le nouveau PIN est stocké haché (UserService.HashPin) dans AspNetUser.PIN.
     /// </summary>
     public partial class ChangePinWindow : Window
     {
@@ -115,13 +116,13 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 {
                     string uid = UserSession.UserId;
                     var u = ctx.Set<AspNetUser>().FirstOrDefault(x => x.Id == uid);
-                    if (u == null || u.PIN != oldPin)
+                    if (u == null || !UserService.PinMatches(u.PIN, oldPin))
                     {
                         saveError = Strings.ChangePin_AncienIncorrect;
                     }
                     else
                     {
-                        u.PIN = newPin;
+                        u.PIN = UserService.HashPin(newPin);
                         // Si on était en mode "PIN temporaire forcé", on remet
                         // le drapeau à 0 dès que l'utilisateur a choisi son
                         // nouveau PIN.

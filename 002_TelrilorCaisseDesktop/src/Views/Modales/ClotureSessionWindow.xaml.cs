@@ -77,11 +77,9 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             }
             catch (Exception ex)
             {
-                // On a load failure, _loaded is still set so the button state is recomputed.
-                // PopulateUi is skipped, so the amounts stay at zero and the hold count stays at
-                // whatever was read before the failure.
+                // On a load failure, _loaded stays false, so the close button stays disabled:
+                // the expected cash and the hold count were not read.
                 ErrorText.Text = Strings.Cloture_ErreurChargement + ex.Message;
-                _loaded = true;
                 UpdateClotureButtonState();
                 return;
             }
@@ -168,7 +166,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
         }
 
         /// <summary>
-        /// The button is enabled only after loading has finished, whether or not loading failed.
+        /// The button is enabled only after loading has succeeded.
         /// </summary>
         private void UpdateClotureButtonState()
         {

@@ -77,8 +77,8 @@ namespace Telrilor.Caisse.Desktop.Views.ProductPanel
 
         private void RecomputeOverflow()
         {
-            // With no tabs the hamburger keeps its last visibility.
-            if (_tabs.Count == 0) return;
+            // With no tabs the overflow is emptied and the hamburger hidden.
+            if (_tabs.Count == 0) { _overflow.Clear(); HamburgerBtn.Visibility = Visibility.Collapsed; return; }
 
             // Every tab is made visible and laid out first so ActualWidth gives its real width;
             // collapsed buttons measure 0.
