@@ -103,7 +103,7 @@ namespace Telrilor.BusinessLogic.Services
         }
 
         /// <summary>EAN-13 interne : "2", le type, 10 chiffres au hasard, la clé ; absent de PRODUIT.bar_code.</summary>
-        public string GenerateBarCodeAsync(int typeProduit)
+        public string GenerateBarCode(int typeProduit)
         {
             while (true)
             {
@@ -116,7 +116,7 @@ namespace Telrilor.BusinessLogic.Services
         }
 
         /// <summary>Crée un article vendu en caisse (type 2, actif), au nom de l'utilisateur courant.</summary>
-        public OperationResult<int> CreateProduitAsync(PRODUIT p)
+        public OperationResult<int> CreateProduit(PRODUIT p)
         {
             string refus = Check(p);
             if (refus != null) return OperationResult<int>.Fail(refus);
@@ -131,7 +131,7 @@ namespace Telrilor.BusinessLogic.Services
         }
 
         /// <summary>Recopie les seuls champs du formulaire : type, statut, raccourci, ordre et création restent.</summary>
-        public OperationResult UpdateProduitAsync(PRODUIT p)
+        public OperationResult UpdateProduit(PRODUIT p)
         {
             var row = _db.Set<PRODUIT>().Find(p.id);
             if (row == null) return OperationResult.Fail("Produit introuvable.");
@@ -157,7 +157,7 @@ namespace Telrilor.BusinessLogic.Services
         }
 
         /// <summary>Enregistre l'image (PNG 120×105) dans IMAGES et la lie au produit ; vignette, nom et type ne sont pas conservés.</summary>
-        public OperationResult SetProduitImageAsync(int produitId, byte[] full, byte[] small, string fileName, string mime)
+        public OperationResult SetProduitImage(int produitId, byte[] full, byte[] small, string fileName, string mime)
         {
             var p = _db.Set<PRODUIT>().Find(produitId);
             if (p == null) return OperationResult.Fail("Produit introuvable.");

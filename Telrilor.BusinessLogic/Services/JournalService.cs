@@ -16,7 +16,7 @@ namespace Telrilor.BusinessLogic.Services
         public JournalService(DbContext db) { _db = db; }
 
         /// <summary>Ouvre une session sur la caisse ; refusé si une session y est déjà ouverte.</summary>
-        public OperationResult<JOURNAL> OpenSessionAsync(int caisseId, decimal fondDeCaisse, string userName)
+        public OperationResult<JOURNAL> OpenSession(int caisseId, decimal fondDeCaisse, string userName)
         {
             if (fondDeCaisse < 0m) return OperationResult<JOURNAL>.Fail("Fond de caisse invalide.");
             var ouverte = _db.Set<JOURNAL>().FirstOrDefault(j => j.FK_CAISSE == caisseId && j.state == 0);
@@ -32,7 +32,7 @@ namespace Telrilor.BusinessLogic.Services
         /// Récapitulatif de la session, lu par l'écran de clôture et le ticket Z : montants en texte invariant
         /// ("0.000"), nombres entiers, dates "dd-MM-yyyy HH:mm:ss". Ventes validées (state 0), paiements non annulés.
         /// </summary>
-        public Dictionary<string, string> GetRecapAsync(int journalId)
+        public Dictionary<string, string> GetRecap(int journalId)
         {
             var j = _db.Set<JOURNAL>().AsNoTracking().FirstOrDefault(x => x.id == journalId);
             if (j == null) throw new InvalidOperationException("Journal introuvable : " + journalId);
@@ -70,7 +70,7 @@ namespace Telrilor.BusinessLogic.Services
         }
 
         /// <summary>Clôture la session : state 1, date de fermeture, Z suivant de la caisse, espèces comptées, écart, commentaire.</summary>
-        public OperationResult ClotureAsync(int journalId, string userName, string commentaire, decimal cashCompte, decimal ecart)
+        public OperationResult Cloture(int journalId, string userName, string commentaire, decimal cashCompte, decimal ecart)
         {
             var j = _db.Set<JOURNAL>().Find(journalId);
             if (j == null) return OperationResult.Fail("Journal introuvable.");

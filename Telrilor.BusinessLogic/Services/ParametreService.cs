@@ -51,7 +51,7 @@ namespace Telrilor.BusinessLogic.Services
         }
 
         /// <summary>Le stock peut-il devenir négatif (vente d'un produit sans stock) ? Oui par défaut.</summary>
-        public bool AuthorizeNegatifAsync()
+        public bool AuthorizeNegatif()
         {
             return GetBool(LoadAll(), KeyAuthorizeNegatif, true);
         }

@@ -114,7 +114,7 @@ namespace Telrilor.BusinessLogic.Services
                     foreach (var p in s.Produits)
                     {
                         if (_db.Set<PRODUIT>().Any(x => x.libelle == p.Libelle && x.fk_famille == fam.id)) continue;
-                        var created = catalog.CreateProduitAsync(new PRODUIT
+                        var created = catalog.CreateProduit(new PRODUIT
                         {
                             libelle = p.Libelle, fk_famille = fam.id, fk_sous_famille = sf.id, fk_unite = unite, fk_nature = nature,
                             fk_tva = tva, prix_vente = p.Prix, is_ttc = ttc, is_in_caisse = true

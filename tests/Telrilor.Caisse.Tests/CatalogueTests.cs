@@ -40,8 +40,8 @@ namespace Telrilor.Caisse.Tests
         {
             var loader = new CatalogLoader();
             var settings = new AppSettingsViewModel();
-            var colors = loader.LoadSettingsAsync(settings);
-            return loader.LoadCatalogAsync(colors, settings.AuthorizeNegatif);
+            var colors = loader.LoadSettings(settings);
+            return loader.LoadCatalog(colors, settings.AuthorizeNegatif);
         }
 
         private static PRODUIT Form(Refs r, int? fam, int? sf, decimal prix, string barCode = null)
@@ -66,7 +66,7 @@ namespace Telrilor.Caisse.Tests
                 Assert.True(Svc(s => s.SaveSousFamille(null, "Chaudes", fam)).Success);
                 int sf = One<SOUSoFAMILLE>().id;
 
-                var created = Svc(s => s.CreateProduitAsync(Form(r, fam, sf, 2.5m)));
+                var created = Svc(s => s.CreateProduit(Form(r, fam, sf, 2.5m)));
                 Assert.True(created.Success, created.Message);
                 using (var ctx = AppDbContextFactory.Create())
                 {
@@ -77,7 +77,7 @@ namespace Telrilor.Caisse.Tests
                     ctx.SaveChanges();
                 }
                 var png = new byte[] { 137, 80, 78, 71 };
-                Assert.True(Svc(s => s.SetProduitImageAsync(created.Value, png, png, "cafe.png", "image/png")).Success);
+                Assert.True(Svc(s => s.SetProduitImage(created.Value, png, png, "cafe.png", "image/png")).Success);
                 int? imageId = One<PRODUIT>().FK_IMAGE;
                 var famVm = Assert.Single(Till().Familles);
                 Assert.Equal(fam, famVm.Id);
@@ -86,7 +86,7 @@ namespace Telrilor.Caisse.Tests
                 var edit = Form(r, fam, sf, 3m);
                 edit.id = created.Value;
                 edit.FK_IMAGE = imageId; // the form carries the image it loaded
-                Assert.True(Svc(s => s.UpdateProduitAsync(edit)).Success);
+                Assert.True(Svc(s => s.UpdateProduit(edit)).Success);
                 var till = Till();
                 var vm = Assert.Single(till.Shortcuts);
                 Assert.Equal((3m, 7), (vm.Prix, vm.Ordering));
@@ -115,7 +115,7 @@ namespace Telrilor.Caisse.Tests
                 Svc(s => s.SaveSousFamille(null, "Sodas", fam));
                 int sf = One<SOUSoFAMILLE>().id;
                 Assert.True(Svc(s => s.SaveSousFamille(sf, "Jus", fam)).Success);
-                Svc(s => s.CreateProduitAsync(Form(r, fam, sf, 1m)));
+                Svc(s => s.CreateProduit(Form(r, fam, sf, 1m)));
                 Assert.Equal("Jus", Assert.Single(Assert.Single(Till().Familles, f => f.Libelle == "Boissons froides").SousFamilles).Libelle);
 
                 Assert.True(Svc(s => s.DeleteFamille(fam)).Success);
@@ -134,7 +134,7 @@ namespace Telrilor.Caisse.Tests
             using (TestDb.Create())
             {
                 Seed();
-                var codes = Svc(s => Enumerable.Range(0, 20).Select(_ => s.GenerateBarCodeAsync(2)).ToList());
+                var codes = Svc(s => Enumerable.Range(0, 20).Select(_ => s.GenerateBarCode(2)).ToList());
                 Assert.Equal(20, codes.Distinct().Count());
                 foreach (var c in codes)
                 {
@@ -157,7 +157,7 @@ namespace Telrilor.Caisse.Tests
                 var r = Seed();
                 Svc(s => s.SaveFamille(null, "Boissons", 2));
                 int fam = One<FAMILLE>().id;
-                var first = Svc(s => s.CreateProduitAsync(Form(r, fam, null, 1m, "2200000000001")));
+                var first = Svc(s => s.CreateProduit(Form(r, fam, null, 1m, "2200000000001")));
                 Assert.True(first.Success);
                 Svc(s => s.DeleteFamille(fam));
 

@@ -140,16 +140,16 @@ namespace Telrilor.Caisse.Tests
                 }
                 var loader = new CatalogLoader();
                 var settings = new AppSettingsViewModel();
-                var colors = loader.LoadSettingsAsync(settings);
+                var colors = loader.LoadSettings(settings);
                 Assert.Equal(120, settings.ZoomInCaisse);
                 Assert.Equal("1", settings.PrintOnPay);
                 Assert.False(settings.AuthorizeNegatif);
                 Assert.Single(colors);
 
                 // Negative stock refused: only products with stock are listed.
-                Assert.Empty(loader.LoadCatalogAsync(colors, settings.AuthorizeNegatif).AllProducts);
+                Assert.Empty(loader.LoadCatalog(colors, settings.AuthorizeNegatif).AllProducts);
 
-                var cat = loader.LoadCatalogAsync(colors, true);
+                var cat = loader.LoadCatalog(colors, true);
                 var fam = Assert.Single(cat.Familles);
                 Assert.Equal("Boissons", fam.Libelle);
                 Assert.Equal("Cola", Assert.Single(Assert.Single(fam.SousFamilles).Produits).Libelle);

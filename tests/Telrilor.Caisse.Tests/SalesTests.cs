@@ -67,7 +67,7 @@ namespace Telrilor.Caisse.Tests
         {
             using (var ctx = AppDbContextFactory.Create())
             {
-                var r = new JournalService(ctx).OpenSessionAsync(1, 100m, "caissier");
+                var r = new JournalService(ctx).OpenSession(1, 100m, "caissier");
                 Assert.True(r.Success, r.Message);
                 return r.Value.id;
             }
@@ -81,7 +81,7 @@ namespace Telrilor.Caisse.Tests
                 Seed();
                 int jid = OpenSession();
                 using (var ctx = AppDbContextFactory.Create())
-                    Assert.False(new JournalService(ctx).OpenSessionAsync(1, 50m, "autre").Success);
+                    Assert.False(new JournalService(ctx).OpenSession(1, 50m, "autre").Success);
 
                 var cash = Save(Paye(Panier(jid, (1, 10m, 2m), (2, 4m, 1m)), ModePaiement.Caisse, 24m, 30m, -6m));
                 Assert.Equal(24m, cash.netApayer);
@@ -99,7 +99,7 @@ namespace Telrilor.Caisse.Tests
 
                 using (var ctx = AppDbContextFactory.Create())
                 {
-                    var recap = new JournalService(ctx).GetRecapAsync(jid);
+                    var recap = new JournalService(ctx).GetRecap(jid);
                     Assert.Equal(("2", "54.000", "34.000", "1", "20.000", "100.000"),
                         (recap["SaleCount"], recap["SaleAmount"], recap["CashAmount"], recap["CreditCount"], recap["CreditAmount"], recap["FondDeCaisse"]));
                     Assert.Equal(-5m, Stock(ctx, 1));
@@ -107,7 +107,7 @@ namespace Telrilor.Caisse.Tests
                     var creance = ctx.Set<CREANCE>().Single();
                     Assert.Equal((20m, 20, creditSale.id), (creance.reste, creance.FK_CLIENT, creance.FK_VENTE.Value));
                     Assert.Equal(creance.id, ctx.Set<PAIEMENT>().Single(p => p.mode == ModePaiement.Credit).FK_CREANCE);
-                    Assert.False(new JournalService(ctx).ClotureAsync(jid, "admin", null, 130m, -4m).Success); // a sale is parked
+                    Assert.False(new JournalService(ctx).Cloture(jid, "admin", null, 130m, -4m).Success); // a sale is parked
                 }
 
                 // Resuming the parked sale replaces it.
@@ -117,18 +117,18 @@ namespace Telrilor.Caisse.Tests
                     Assert.Null(ctx.Set<VENTE>().Find(parked.id));
                     Assert.Equal(0, resumed.state);
                     var js = new JournalService(ctx);
-                    var c = js.ClotureAsync(jid, "admin", "manque 4", 130m, -4m);
+                    var c = js.Cloture(jid, "admin", "manque 4", 130m, -4m);
                     Assert.True(c.Success, c.Message);
                     var j = ctx.Set<JOURNAL>().AsNoTracking().Single(x => x.id == jid);
                     Assert.Equal((1, 1, 130m, -4m, "manque 4"), (j.state, j.Z_NUMBER.Value, j.cash_compte.Value, j.ecart_caisse.Value, j.commentaire_cloture));
-                    var recap = js.GetRecapAsync(jid);
+                    var recap = js.GetRecap(jid);
                     Assert.Equal(("1", "1", "admin", "3", "20.000"), (recap["ZNumber"], recap["FkCaisse"], recap["UserCloture"], recap["SaleCount"], recap["CardAmount"]));
                     Assert.False(Ventes(ctx).Enregistrer(Paye(Panier(jid, (2, 4m, 1m)), ModePaiement.Caisse, 4m, 4m)).Success); // session closed
                 }
                 int next = OpenSession();
                 using (var ctx = AppDbContextFactory.Create())
                 {
-                    Assert.True(new JournalService(ctx).ClotureAsync(next, "admin", null, 100m, 0m).Success);
+                    Assert.True(new JournalService(ctx).Cloture(next, "admin", null, 100m, 0m).Success);
                     Assert.Equal(2, ctx.Set<JOURNAL>().Find(next).Z_NUMBER);
                 }
             }
@@ -187,7 +187,7 @@ namespace Telrilor.Caisse.Tests
                     Assert.Equal(-1m, Stock(ctx, 1)); // 5 sold, 2 + 2 back
                     Assert.Equal(0m, Stock(ctx, 2));
 
-                    var recap = new JournalService(ctx).GetRecapAsync(jid);
+                    var recap = new JournalService(ctx).GetRecap(jid);
                     Assert.Equal(("1", "10.000", "10.000", "1", "20.000", "0.000"),
                         (recap["SaleCount"], recap["SaleAmount"], recap["CashAmount"], recap["CanceledSaleCount"], recap["CanceledSaleAmount"], recap["CreditAmount"]));
                     Assert.Null(ctx.Set<VENTE>().Find(parked.id));
@@ -218,7 +218,7 @@ namespace Telrilor.Caisse.Tests
                     SyncServer.Use("http://127.0.0.1:" + port, AppDbContextFactory.Create);
                     for (int i = 0; i < 2; i++) // a second pull changes nothing
                     {
-                        var r = Pull.PullCatalogAsync(CancellationToken.None);
+                        var r = Pull.PullCatalog(CancellationToken.None);
                         Assert.True(r.Success, r.Message);
                     }
                     using (var ctx = AppDbContextFactory.Create())
@@ -233,8 +233,8 @@ namespace Telrilor.Caisse.Tests
                     int jid = OpenSession();
                     Save(Paye(Panier(jid, (2, 4m, 1m)), ModePaiement.Caisse, 4m, 4m));
                     using (var ctx = AppDbContextFactory.Create())
-                        Assert.True(new JournalService(ctx).ClotureAsync(jid, "admin", null, 104m, 0m).Success);
-                    var push = Push.PushJournalAsync(jid, CancellationToken.None);
+                        Assert.True(new JournalService(ctx).Cloture(jid, "admin", null, 104m, 0m).Success);
+                    var push = Push.PushJournal(jid, CancellationToken.None);
                     Assert.True(push.Success, push.Message);
                     var sent = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(dir, "journal-1-" + jid + ".json")));
                     Assert.Equal(1, (int)sent["journal"]["Z_NUMBER"]);
@@ -242,7 +242,7 @@ namespace Telrilor.Caisse.Tests
                     Assert.Single(sent["ventes"]);
 
                     SyncServer.Use(null, AppDbContextFactory.Create); // Monoposte: nothing to sync
-                    Assert.True(Pull.PullCatalogAsync(CancellationToken.None).Success);
+                    Assert.True(Pull.PullCatalog(CancellationToken.None).Success);
                 }
                 finally
                 {

@@ -51,7 +51,7 @@ namespace Telrilor.Caisse.Tests
                 Assert.Equal(("12 rue de Rome, Tunis", "71 000 000"), (gp.adresse_complete, gp.telephone));
                 Assert.Equal(gp.adresse_complete, gp.adress);
                 var settings = new AppSettingsViewModel();
-                new CatalogLoader().LoadSettingsAsync(settings);
+                new CatalogLoader().LoadSettings(settings);
                 Assert.Equal("Le Fournil", settings.BusinessName);
                 Assert.Equal(new byte[] { 1, 2, 3 }, settings.BusinessLogo);
             }
@@ -82,7 +82,7 @@ namespace Telrilor.Caisse.Tests
                 // The till's catalogue shows the prefilled families, sub-families and products.
                 var loader = new CatalogLoader();
                 var settings = new AppSettingsViewModel();
-                var till = loader.LoadCatalogAsync(loader.LoadSettingsAsync(settings), settings.AuthorizeNegatif);
+                var till = loader.LoadCatalog(loader.LoadSettings(settings), settings.AuthorizeNegatif);
                 var activity = ActivityCatalog.Find("restaurant");
                 Assert.Equal(activity.Familles.Select(f => f.Libelle).OrderBy(l => l), till.Familles.Select(f => f.Libelle));
                 Assert.Equal(activity.SousFamilleCount, till.Familles.Sum(f => f.SousFamilles.Count));

@@ -65,7 +65,7 @@ namespace Telrilor.Caisse.Tests
                 var user = new DesktopCurrentUser();
                 var codes = new CodeService(ctx);
                 var ventes = new VenteService(ctx, user, new StockService(ctx, user, new ParametreService(ctx), codes), new CreanceService(ctx, user), codes);
-                int journal = new JournalService(ctx).OpenSessionAsync(1, 0m, "caissier").Value.id;
+                int journal = new JournalService(ctx).OpenSession(1, 0m, "caissier").Value.id;
                 var svc = Service(ctx);
                 svc.GenerateTables(2);
                 int tableId = svc.GetTables()[1].Id;

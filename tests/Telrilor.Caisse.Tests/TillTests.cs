@@ -43,7 +43,7 @@ namespace Telrilor.Caisse.Tests
         {
             var loader = new CatalogLoader();
             var settings = new AppSettingsViewModel();
-            return loader.LoadCatalogAsync(loader.LoadSettingsAsync(settings), settings.AuthorizeNegatif);
+            return loader.LoadCatalog(loader.LoadSettings(settings), settings.AuthorizeNegatif);
         }
 
         [Fact]

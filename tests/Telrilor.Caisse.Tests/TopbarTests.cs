@@ -20,10 +20,10 @@ namespace Telrilor.Caisse.Tests
             {
                 var settings = new AppSettingsViewModel();
                 Assert.Equal("1", CaisseStore.SetImpressionAuto(true));
-                new CatalogLoader().LoadSettingsAsync(settings);
+                new CatalogLoader().LoadSettings(settings);
                 Assert.True(CaisseStore.ImpressionAuto(settings.PrintOnPay));
                 CaisseStore.SetImpressionAuto(false);
-                new CatalogLoader().LoadSettingsAsync(settings);
+                new CatalogLoader().LoadSettings(settings);
                 Assert.False(CaisseStore.ImpressionAuto(settings.PrintOnPay));
             }
         }
@@ -50,21 +50,21 @@ namespace Telrilor.Caisse.Tests
                 new ParametreService(ctx).SetString("CASH_VARIANCE_THRESHOLD", "5");
                 int caisse = ctx.Set<CAISSE>().First().id;
                 var js = new JournalService(ctx);
-                int jid = js.OpenSessionAsync(caisse, 50m, "admin").Value.id;
+                int jid = js.OpenSession(caisse, 50m, "admin").Value.id;
 
-                var recap = js.GetRecapAsync(jid);
+                var recap = js.GetRecap(jid);
                 decimal attendu = decimal.Parse(recap["FondDeCaisse"], CultureInfo.InvariantCulture) + decimal.Parse(recap["CashAmount"], CultureInfo.InvariantCulture);
                 decimal seuil = decimal.Parse(ctx.Set<PARAMETRE>().First(p => p.cle == "CASH_VARIANCE_THRESHOLD").valeur, CultureInfo.InvariantCulture);
                 decimal ecart = 42m - attendu;
                 Assert.True(System.Math.Abs(ecart) > seuil);
 
-                Assert.True(js.ClotureAsync(jid, "lina", "écart constaté", 42m, ecart).Success);
-                var after = js.GetRecapAsync(jid);
+                Assert.True(js.Cloture(jid, "lina", "écart constaté", 42m, ecart).Success);
+                var after = js.GetRecap(jid);
                 Assert.Equal("lina", after["UserCloture"]);
                 Assert.Equal("écart constaté", after["ClotureCommentaire"]);
                 Assert.Equal("1", after["ZNumber"]);
                 Assert.True(after.ContainsKey("Fermeture"));
-                Assert.False(js.ClotureAsync(jid, "lina", null, 42m, ecart).Success);
+                Assert.False(js.Cloture(jid, "lina", null, 42m, ecart).Success);
             }
         }
     }

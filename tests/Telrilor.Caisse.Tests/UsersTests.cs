@@ -51,7 +51,7 @@ namespace Telrilor.Caisse.Tests
                 UserRowRaw admin;
                 using (var db = AppDbContextFactory.Create())
                 {
-                    // Same SQL text as LoginWindow.ReloadUsersAsync.
+                    // Same SQL text as LoginWindow.ReloadUsers.
                     var raw = db.Database
                       .SqlQuery<UserRowRaw>(@"
                             SELECT u.Id, u.UserName, u.NomComplet, r.Name AS RoleName

@@ -64,7 +64,7 @@ namespace Telrilor.BusinessLogic.Services.SyncServices
     public static class Pull
     {
         /// <summary>Reçoit le catalogue du serveur et le reporte dans les tables locales (produit retrouvé par code-barres, sinon par libellé).</summary>
-        public static OperationResult PullCatalogAsync(CancellationToken ct)
+        public static OperationResult PullCatalog(CancellationToken ct)
         {
             if (string.IsNullOrWhiteSpace(SyncServer.Url) || SyncServer.Db == null) return OperationResult.Ok(null);
             CatalogueSync cat;
@@ -119,7 +119,7 @@ namespace Telrilor.BusinessLogic.Services.SyncServices
     public static class Push
     {
         /// <summary>Envoie au serveur (POST sync/journal) la session, son récapitulatif et ses ventes avec lignes et paiements.</summary>
-        public static OperationResult PushJournalAsync(int journalId, CancellationToken ct)
+        public static OperationResult PushJournal(int journalId, CancellationToken ct)
         {
             if (string.IsNullOrWhiteSpace(SyncServer.Url) || SyncServer.Db == null) return OperationResult.Ok(null);
             string json;
@@ -131,7 +131,7 @@ namespace Telrilor.BusinessLogic.Services.SyncServices
                 json = JsonConvert.SerializeObject(new
                 {
                     journal = new { j.id, j.FK_CAISSE, j.state, j.OUVERTURE, j.FERMETURE, j.Z_NUMBER, j.fond_de_caisse, j.cash_compte, j.ecart_caisse, j.commentaire_cloture, j.user_create, j.user_cloture },
-                    recap = new JournalService(db).GetRecapAsync(journalId),
+                    recap = new JournalService(db).GetRecap(journalId),
                     ventes = ventes.Select(v => new
                     {
                         v.id, v.code, v.FK_CLIENT, v.state, v.date_vente, v.total, v.remise, v.tva, v.netApayer, v.currentComment, v.user_create,

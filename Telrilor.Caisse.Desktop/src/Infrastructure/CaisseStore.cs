@@ -76,7 +76,7 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
             return v;
         }
 
-        /// <summary>Tile colour, read back by CatalogLoader.LoadSettingsAsync.</summary>
+        /// <summary>Tile colour, read back by CatalogLoader.LoadSettings.</summary>
         public static void SetCouleur(int produitId, string hex)
         {
             using (var db = AppDbContextFactory.Create())

@@ -16,7 +16,7 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
         /// Fills the settings object from stored parameters, with defaults when a key is absent,
         /// and returns per-product button colours keyed by product id.
         /// </summary>
-        public Dictionary<int, string> LoadSettingsAsync(AppSettingsViewModel settings)
+        public Dictionary<int, string> LoadSettings(AppSettingsViewModel settings)
         {
             using (var db = AppDbContextFactory.Create())
             {
@@ -28,7 +28,7 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
                 settings.PrintOnPay          = svc.GetString(raw, "PRINT_ON_PAY", "");
                 settings.KeyboardOnCaisse    = svc.GetString(raw, "KEYBOARD_ON_CAISSE", "");
                 settings.PrixTTC             = svc.GetBool(raw, "PrixTTC", true);
-                settings.AuthorizeNegatif    = svc.AuthorizeNegatifAsync();
+                settings.AuthorizeNegatif    = svc.AuthorizeNegatif();
 
                 // Business name and logo are optional; any failure reading them leaves the
                 // previous values in place.
@@ -69,7 +69,7 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
         /// Builds the till catalogue from active sellable products (status 0, type 2, with a sale
         /// price, flagged for the till).
         /// </summary>
-        public CatalogResult LoadCatalogAsync(Dictionary<int, string> productColors, bool authorizeNegatif)
+        public CatalogResult LoadCatalog(Dictionary<int, string> productColors, bool authorizeNegatif)
         {
             if (productColors == null)
                 productColors = new Dictionary<int, string>();

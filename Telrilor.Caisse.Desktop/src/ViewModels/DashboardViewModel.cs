@@ -217,7 +217,7 @@ namespace Telrilor.Caisse.Desktop.ViewModels
 
         public void Initialize()
         {
-            LoadSessionsAsync();
+            LoadSessions();
             Refresh();
         }
 
@@ -227,7 +227,7 @@ namespace Telrilor.Caisse.Desktop.ViewModels
         /// Charge les 60 sessions les plus récentes pour le sélecteur de session
         /// et présélectionne la première.
         /// </summary>
-        private void LoadSessionsAsync()
+        private void LoadSessions()
         {
             List<SessionRow> loaded;
             try

@@ -91,8 +91,8 @@ namespace Telrilor.Caisse.Desktop.ViewModels
             try
             {
                 var loader = new CatalogLoader();
-                var colors = loader.LoadSettingsAsync(Settings);
-                var cat = loader.LoadCatalogAsync(colors, Settings.AuthorizeNegatif);
+                var colors = loader.LoadSettings(Settings);
+                var cat = loader.LoadCatalog(colors, Settings.AuthorizeNegatif);
                 int? famId = SelectedFamille?.Id;
                 Familles = cat.Familles;
                 AllProducts = cat.AllProducts;

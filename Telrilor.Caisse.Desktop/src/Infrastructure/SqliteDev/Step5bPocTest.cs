@@ -45,7 +45,7 @@ namespace Telrilor.Caisse.Desktop.Infrastructure.SqliteDev
                     ctx.SaveChanges();
                     caisseId = caisse.id; produitId = produit.id;
 
-                    var open = new JournalService(ctx).OpenSessionAsync(caisseId, 50m, user.Name);
+                    var open = new JournalService(ctx).OpenSession(caisseId, 50m, user.Name);
                     if (!open.Success) return Fail("Ouverture : " + open.Message, sw);
                     journalId = open.Value.id;
 
@@ -64,7 +64,7 @@ namespace Telrilor.Caisse.Desktop.Infrastructure.SqliteDev
                     var lue = ctx.Set<VENTE>().Include("Articles").Include("PAIEMENTs").AsNoTracking().FirstOrDefault(v => v.id == venteId);
                     if (lue == null || lue.netApayer != 9m || lue.Articles.Count != 1 || lue.PAIEMENTs.Count != 1)
                         return Fail("Relecture de la vente " + venteId + " incorrecte.", sw);
-                    var cloture = new JournalService(ctx).ClotureAsync(journalId, user.Name, null, 59m, 0m);
+                    var cloture = new JournalService(ctx).Cloture(journalId, user.Name, null, 59m, 0m);
                     if (!cloture.Success) return Fail("Clôture : " + cloture.Message, sw);
                     var j = ctx.Set<JOURNAL>().AsNoTracking().First(x => x.id == journalId);
                     if (j.state != 1 || !j.Z_NUMBER.HasValue) return Fail("Journal " + journalId + " non clôturé.", sw);

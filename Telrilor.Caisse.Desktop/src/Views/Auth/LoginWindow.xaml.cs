@@ -66,7 +66,7 @@ namespace Telrilor.Caisse.Desktop.Views.Auth
       }
       Loaded += (_, __) =>
       {
-        ReloadUsersAsync();
+        ReloadUsers();
         SearchBox.Focus();
       };
     }
@@ -81,7 +81,7 @@ namespace Telrilor.Caisse.Desktop.Views.Auth
       base.OnClosing(e);
     }
 
-    private void ReloadUsersAsync()
+    private void ReloadUsers()
     {
       ErrorText.Text = string.Empty;
       List<UserRow> loaded = null;

@@ -155,7 +155,7 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
                 using (var ctx = AppDbContextFactory.Create())
                 {
                     var service = new CatalogService(ctx, new DesktopCurrentUser(), AppMode.IsConnected);
-                    BarCodeBox.Text = service.GenerateBarCodeAsync(2);
+                    BarCodeBox.Text = service.GenerateBarCode(2);
                 }
             }
             catch (Exception ex)
@@ -260,7 +260,7 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
                     var service = new CatalogService(ctx, new DesktopCurrentUser(), AppMode.IsConnected);
                     if (_produitId.HasValue && _produitId.Value > 0)
                     {
-                        var result = service.UpdateProduitAsync(produit);
+                        var result = service.UpdateProduit(produit);
                         if (!result.Success)
                         {
                             ErrorText.Text = result.Message;
@@ -273,7 +273,7 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
                     }
                     else
                     {
-                        var result = service.CreateProduitAsync(produit);
+                        var result = service.CreateProduit(produit);
                         if (!result.Success)
                         {
                             ErrorText.Text = result.Message;
@@ -290,7 +290,7 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
                     using (var ctx2 = AppDbContextFactory.Create())
                     {
                         var service = new CatalogService(ctx2, new DesktopCurrentUser(), AppMode.IsConnected);
-                        service.SetProduitImageAsync(savedId, _fullImageBytes, _smallImageBytes, _imageFileName, _imageMime);
+                        service.SetProduitImage(savedId, _fullImageBytes, _smallImageBytes, _imageFileName, _imageMime);
                     }
                 }
 

@@ -30,10 +30,10 @@ public partial class JournalHistoryWindow : Window
         this.InitializeComponent();
         // Loading waits for Loaded so the grids exist and the window is on screen before the query
         // runs.
-        Loaded += (_, __) => this.LoadJournalsAsync();
+        Loaded += (_, __) => this.LoadJournals();
     }
 
-    private void LoadJournalsAsync()
+    private void LoadJournals()
     {
         this.StatusText.Text = Localization.Strings.Journal_Loading;
         // Result and error are kept apart so the UI is updated only after the context has been
@@ -74,10 +74,10 @@ public partial class JournalHistoryWindow : Window
             + (s.ZNumber.HasValue ? "" : Localization.Strings.Journal_InfoNotClosed);
         this.SalesTitle.Text = Localization.Strings.Journal_SalesTitlePrefix + s.ZLabel;
         // Sales are fetched again on every selection change, with a fresh context each time.
-        this.LoadSalesAsync(s.JournalId);
+        this.LoadSales(s.JournalId);
     }
 
-    private void LoadSalesAsync(int journalId)
+    private void LoadSales(int journalId)
     {
         List<VenteRow> sales;
         try
@@ -109,7 +109,7 @@ public partial class JournalHistoryWindow : Window
         {
             using (var ctx = AppDbContextFactory.Create())
             {
-                recap = new JournalService(ctx).GetRecapAsync(s.JournalId);
+                recap = new JournalService(ctx).GetRecap(s.JournalId);
             }
         }
         catch (Exception ex)

@@ -67,7 +67,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
 
                 // The id is resolved to a code so that both constructors share the same loading
                 // path and state checks.
-                LoadVenteAsync(code);
+                LoadVente(code);
             };
         }
 
@@ -76,13 +76,13 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             if (e.Key == Key.Return)
             {
                 e.Handled = true;
-                LoadVenteAsync(CodeBox.Text);
+                LoadVente(CodeBox.Text);
             }
         }
 
-        private void Load_Click(object sender, RoutedEventArgs e) => LoadVenteAsync(CodeBox.Text);
+        private void Load_Click(object sender, RoutedEventArgs e) => LoadVente(CodeBox.Text);
 
-        private void LoadVenteAsync(string code)
+        private void LoadVente(string code)
         {
             ErrorText.Text = string.Empty;
             // Everything from a previous load is cleared first, so a failed lookup never leaves an
@@ -293,7 +293,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             foreach (var p in _venteView.Payements)
                 p.chk = !string.Equals((p.mode ?? "").Trim(), "Caisse", StringComparison.OrdinalIgnoreCase);
 
-            ExecuteAnnulationAsync(ajust, isFullCancellation: true);
+            ExecuteAnnulation(ajust, isFullCancellation: true);
         }
 
         private void ApplyModifications_Click(object sender, RoutedEventArgs e)
@@ -349,10 +349,10 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 pv.chk = row != null && row.Chk;
             }
 
-            ExecuteAnnulationAsync(ajust, isFullCancellation: false);
+            ExecuteAnnulation(ajust, isFullCancellation: false);
         }
 
-        private void ExecuteAnnulationAsync(decimal ajust, bool isFullCancellation)
+        private void ExecuteAnnulation(decimal ajust, bool isFullCancellation)
         {
             ErrorText.Text = string.Empty;
             CancelSaleButton.IsEnabled = false;

@@ -43,10 +43,10 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             _isAdmin = isAdmin;
 
             CashCompteBox.TextChanged += (_, __) => OnReconciliationChanged();
-            Loaded += (_, __) => LoadAsync();
+            Loaded += (_, __) => Load();
         }
 
-        private void LoadAsync()
+        private void Load()
         {
             ErrorText.Text = string.Empty;
             try
@@ -54,7 +54,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 using (var db = AppDbContextFactory.Create())
                 {
                     var journalService = new JournalService(db);
-                    _recap = journalService.GetRecapAsync(_journalId);
+                    _recap = journalService.GetRecap(_journalId);
 
                     // Seuil d'alerte d'écart de caisse.
                     var thresholdParam = db.Set<PARAMETRE>().AsNoTracking()
@@ -246,7 +246,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 using (var db = AppDbContextFactory.Create())
                 {
                     var journalService = new JournalService(db);
-                    OperationResult result = journalService.ClotureAsync(_journalId, _userName, commentaire, compte, ecart);
+                    OperationResult result = journalService.Cloture(_journalId, _userName, commentaire, compte, ecart);
                     if (!result.Success)
                     {
                         error = result.Message;
@@ -255,7 +255,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                     {
                         // The recap is reloaded after closing, so the printed report reflects the
                         // closed state.
-                        recapAfter = journalService.GetRecapAsync(_journalId);
+                        recapAfter = journalService.GetRecap(_journalId);
                     }
                 }
             }
@@ -285,7 +285,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             SyncServer.Use(AppMode.IsConnected ? AppMode.SyncServerUrl : null, AppDbContextFactory.Create);
             // Sync errors are swallowed. The dialog still returns true, since the journal is
             // already closed.
-            try { Push.PushJournalAsync(closedJournalId, default(CancellationToken)); } catch { }
+            try { Push.PushJournal(closedJournalId, default(CancellationToken)); } catch { }
             DialogResult = true;
             Close();
         }

@@ -49,12 +49,12 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
 
             Loaded += (_, __) =>
             {
-                ReloadAsync();
+                Reload();
                 SearchBox.Focus();
             };
         }
 
-        private void ReloadAsync()
+        private void Reload()
         {
             ErrorText.Text = string.Empty;
             try
@@ -188,9 +188,9 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 // Refresh the list and select the freshly created row so the cashier
                 // can confirm it at once.
                 int newId = dlg.CreatedClientId.Value;
-                // Runs synchronously despite its name, so _allClients is already refreshed on the
+                // Runs synchronously, so _allClients is already refreshed on the
                 // next line.
-                ReloadAsync();
+                Reload();
                 // The new row may be missing if the reload failed or the current search filters it
                 // out; then nothing is selected.
                 var fresh = _allClients.FirstOrDefault(c => c.Id == newId);

@@ -40,14 +40,14 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             _caisseId = caisseId;
             _isAdminLimit = isAdminLimit;
             JournalText.Text = Localization.Strings.FrmListe_JournalPrefix + journalId.ToString() + Localization.Strings.FrmListe_CaissePrefix + caisseId.ToString() + (isAdminLimit ? Localization.Strings.FrmListe_LimitSuffix : string.Empty);
-            Loaded += (_, __) => ReloadAsync();
+            Loaded += (_, __) => Reload();
         }
 
         /// <summary>
         /// Runs synchronously. It loads the state 0 sales of this journal, newest first, sets the
         /// total and reapplies the filter.
         /// </summary>
-        private void ReloadAsync()
+        private void Reload()
         {
             ErrorText.Text = string.Empty;
             List<VenteListItemVM> result = null;
@@ -202,7 +202,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             if (ok == true)
             {
                 // Annulation changed state -> refresh.
-                ReloadAsync();
+                Reload();
             }
         }
 

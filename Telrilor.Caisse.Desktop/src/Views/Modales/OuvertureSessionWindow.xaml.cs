@@ -37,11 +37,11 @@ public partial class OuvertureSessionWindow : Window
         // Confirmation visibility follows the typed amount on every keystroke, and each edit
         // clears the previous error.
         this.FondBox.TextChanged += (_, __) => this.UpdateNoCashConfirmVisibility();
-        this.Loaded += (_, __) => { this.FondBox.Focus(); this.LoadLastSessionAsync(); };
+        this.Loaded += (_, __) => { this.FondBox.Focus(); this.LoadLastSession(); };
     }
 
     /// <summary>Recherche <c>FK_CAISSE = id AND state=1</c> ORDER BY id DESC + Z_NUMBER pour le bandeau d'info.</summary>
-    private void LoadLastSessionAsync()
+    private void LoadLastSession()
     {
         string? label = null, error = null;
         try
@@ -121,7 +121,7 @@ public partial class OuvertureSessionWindow : Window
         {
             using var cts = new CancellationTokenSource();
             SyncServer.Use(AppMode.IsConnected ? AppMode.SyncServerUrl : null, AppDbContextFactory.Create);
-            var pullResult = Pull.PullCatalogAsync(cts.Token);
+            var pullResult = Pull.PullCatalog(cts.Token);
             // Catalogue sync never stops the opening: every outcome, failures included, only sets
             // the info text.
             this.SyncInfoText.Text = pullResult?.Message ?? Localization.Strings.Ouverture_CatalogueLocal;
@@ -135,14 +135,14 @@ public partial class OuvertureSessionWindow : Window
             this.SyncInfoText.Text = Localization.Strings.Ouverture_SyncIndisponible + " (" + ex.Message + ")";
         }
 
-        // JournalService.OpenSessionAsync — nom historique, sync synchrone.
+        // JournalService.OpenSession, synchrone.
         OperationResultLite? opResult = null;
         try
         {
             using (var ctx = AppDbContextFactory.Create())
             {
                 var svc = new JournalService(ctx);
-                var r = svc.OpenSessionAsync(this._caisseId, fond, this._userName);
+                var r = svc.OpenSession(this._caisseId, fond, this._userName);
                 // JournalId stays null when the service returns success without a journal.
                 opResult = new OperationResultLite { Success = r.Success, Message = r.Message, JournalId = r.Success && r.Value != null ? r.Value.id : (int?)null };
             }

@@ -38,14 +38,14 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
         {
             InitializeComponent();
             _journalId = journalId;
-            Loaded += (_, __) => ReloadAsync();
+            Loaded += (_, __) => Reload();
         }
 
         /// <summary>
-        /// Despite the name this runs synchronously on the UI thread. It loads every state 3 sale
+        /// This runs synchronously on the UI thread. It loads every state 3 sale
         /// of the journal, newest first, then reapplies the current filter text.
         /// </summary>
-        private void ReloadAsync()
+        private void Reload()
         {
             ErrorText.Text = string.Empty;
             List<StandByItemVM> result = null;
@@ -248,7 +248,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             }
             // The list is reloaded after a delete so the removed sale leaves the grid. On error
             // the list stays as it was.
-            ReloadAsync();
+            Reload();
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)

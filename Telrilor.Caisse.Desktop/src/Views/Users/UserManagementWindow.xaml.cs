@@ -47,10 +47,10 @@ namespace Telrilor.Caisse.Desktop.Views.Users
             InitializeComponent();
             // The list loads only once the window is shown, so that the status text and the grid
             // already exist.
-            Loaded += (_, __) => { ReloadAsync(); SearchBox.Focus(); };
+            Loaded += (_, __) => { Reload(); SearchBox.Focus(); };
         }
 
-        private void ReloadAsync()
+        private void Reload()
         {
             StatusText.Text = string.Empty;
             bool includeInactive = ShowInactiveCheck.IsChecked == true;
@@ -109,7 +109,7 @@ namespace Telrilor.Caisse.Desktop.Views.Users
             // Checked and Unchecked can fire before the window has loaded. Loaded already performs
             // the first reload, so reloading here then would be a duplicate.
             if (!IsLoaded) return;
-            ReloadAsync();
+            Reload();
         }
 
         private UserRowVM Selected { get { return UsersGrid.SelectedItem as UserRowVM; } }
@@ -132,7 +132,7 @@ namespace Telrilor.Caisse.Desktop.Views.Users
             var dlg = new UserEditWindow(null) { Owner = this };
             if (dlg.ShowDialog() != true) return;
             var model = dlg.Result;
-            ExecuteAsync(svc => svc.CreateUser(model, true), StringsRes.UserMgmt_AccountCreated);
+            Execute(svc => svc.CreateUser(model, true), StringsRes.UserMgmt_AccountCreated);
         }
 
         private void Edit_Click(object sender, RoutedEventArgs e)
@@ -145,7 +145,7 @@ namespace Telrilor.Caisse.Desktop.Views.Users
             // Changement de role effectif = l'ancien role differe de celui choisi.
             bool roleChanged = (row.Source.IsAdmin && model.Role != AppRole.Administrateur)
                             || (!row.Source.IsAdmin && model.Role == AppRole.Administrateur);
-            ExecuteAsync(svc =>
+            Execute(svc =>
             {
                 // The profile is saved first, and the role is set only if that save succeeds. A
                 // failed SetRole still leaves the profile change saved, since each service call
@@ -157,7 +157,7 @@ namespace Telrilor.Caisse.Desktop.Views.Users
                     var roleResult = svc.SetRole(model.Id, model.Role);
                     if (!roleResult.Success) return roleResult;
                 }
-                // This message is never shown: on success ExecuteAsync replaces it with
+                // This message is never shown: on success Execute replaces it with
                 // successMessage.
                 return Telrilor.BusinessLogic.Results.OperationResult.Ok("ok");
             }, StringsRes.UserMgmt_AccountUpdated);
@@ -172,7 +172,7 @@ namespace Telrilor.Caisse.Desktop.Views.Users
             var newPin = dlg.NewPin;
             // The row was captured before the dialog opened, so the PIN is reset on that account
             // even if the grid changes in the meantime.
-            ExecuteAsync(svc => svc.ResetPin(sel.Id, newPin), StringsRes.UserMgmt_PinReset);
+            Execute(svc => svc.ResetPin(sel.Id, newPin), StringsRes.UserMgmt_PinReset);
         }
 
         private void ToggleActive_Click(object sender, RoutedEventArgs e)
@@ -188,7 +188,7 @@ namespace Telrilor.Caisse.Desktop.Views.Users
                     StringsRes.UserMgmt_ConfirmDeactivateCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (confirm != MessageBoxResult.Yes) return;
             }
-            ExecuteAsync(svc => svc.SetActive(sel.Id, target),
+            Execute(svc => svc.SetActive(sel.Id, target),
                          target ? StringsRes.UserMgmt_AccountActivated : StringsRes.UserMgmt_AccountDeactivated);
         }
 
@@ -204,7 +204,7 @@ namespace Telrilor.Caisse.Desktop.Views.Users
         /// et affiche le statut. Les messages renvoyes par le service sont affiches tels
         /// quels. Chaque clic = un contexte ouvert+ferme, jamais d'etat conserve entre deux.
         /// </summary>
-        private void ExecuteAsync(
+        private void Execute(
             Func<UserService, Telrilor.BusinessLogic.Results.OperationResult> action,
             string successMessage)
         {
@@ -238,8 +238,8 @@ namespace Telrilor.Caisse.Desktop.Views.Users
                 StatusText.Text = outcome.Message;
                 return;
             }
-            ReloadAsync();
-            // This must follow ReloadAsync, because ReloadAsync clears StatusText first; in the
+            Reload();
+            // This must follow Reload, because Reload clears StatusText first; in the
             // reverse order the success message would be erased at once.
             StatusText.Text = successMessage;
         }
