@@ -41,14 +41,14 @@ namespace Telrilor.Caisse.Desktop
                     if (w != null && LocalizationManager.IsRtl) w.FlowDirection = FlowDirection.RightToLeft;
                 }));
 
-            Action<string, Exception> writeErr = (src, ex2) =>
+            Action<string, Exception> writeErr = (src, ex) =>
             {
                 try
                 {
                     File.AppendAllText(
                         Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                                      "Telrilor", "Caisse", "error.log"),
-                        $"=== {DateTime.Now:yyyy-MM-dd HH:mm:ss} [{src}] ==={Environment.NewLine}{ex2?.ToString() ?? "(null)"}{Environment.NewLine}{Environment.NewLine}");
+                        $"=== {DateTime.Now:yyyy-MM-dd HH:mm:ss} [{src}] ==={Environment.NewLine}{ex?.ToString() ?? "(null)"}{Environment.NewLine}{Environment.NewLine}");
                 }
                 catch { }
             };
@@ -86,14 +86,14 @@ namespace Telrilor.Caisse.Desktop
                                   StringComparison.OrdinalIgnoreCase))
                 {
                     SqlitePocTest.TestResult result = SqlitePocTest.Run();
-                    string line2 = (result.Success ? "OK" : "ÉCHEC");
-                    string smoke = $"[SQLite POC] {line2} ({result.Duration.TotalMilliseconds:0} ms) — {result.Message}";
+                    string pocStatus = result.Success ? "OK" : "ÉCHEC";
+                    string smoke = $"[SQLite POC] {pocStatus} ({result.Duration.TotalMilliseconds:0} ms) — {result.Message}";
                     bootLines.Add(smoke);
 
                     // Smoke DbContext EF6.
                     CaisseSqliteSmokeTest.TestResult dbResult = CaisseSqliteSmokeTest.Run();
-                    string line3 = (dbResult.Success ? "OK" : "ÉCHEC");
-                    string smokeDb = $"[CaisseSqliteDbContext] {line3} ({dbResult.Duration.TotalMilliseconds:0} ms) — {dbResult.Message}";
+                    string dbStatus = dbResult.Success ? "OK" : "ÉCHEC";
+                    string smokeDb = $"[CaisseSqliteDbContext] {dbStatus} ({dbResult.Duration.TotalMilliseconds:0} ms) — {dbResult.Message}";
                     bootLines.Add(smokeDb);
                 }
 
@@ -101,9 +101,9 @@ namespace Telrilor.Caisse.Desktop
                 if (string.Equals(ConfigurationManager.AppSettings["RunStep5bPoc"], "true",
                                   StringComparison.OrdinalIgnoreCase))
                 {
-                    Step5bPocTest.TestResult step5b = Step5bPocTest.Run();
-                    string smoke5b = $"[5b POC E2E] {(step5b.Success ? "OK" : "ÉCHEC")} ({step5b.Duration.TotalMilliseconds:0} ms) — {step5b.Message}";
-                    bootLines.Add(smoke5b);
+                    SaleFlowPocTest.TestResult saleFlow = SaleFlowPocTest.Run();
+                    string smokeSaleFlow = $"[POC E2E] {(saleFlow.Success ? "OK" : "ÉCHEC")} ({saleFlow.Duration.TotalMilliseconds:0} ms) — {saleFlow.Message}";
+                    bootLines.Add(smokeSaleFlow);
                 }
             }
             else

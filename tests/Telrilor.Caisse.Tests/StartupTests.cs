@@ -47,7 +47,7 @@ namespace Telrilor.Caisse.Tests
         }
 
         [Fact]
-        public void Step5bPoc_runs_the_sale_flow_and_leaves_the_file_as_it_was()
+        public void SaleFlowPoc_runs_and_leaves_the_file_as_it_was()
         {
             using (TestDb.Create())
             {
@@ -58,7 +58,7 @@ namespace Telrilor.Caisse.Tests
                     UserSeed.EnsureUsersAndRoles(ctx, "system");
                     before = Counts(ctx);
                 }
-                var r = Step5bPocTest.Run();
+                var r = SaleFlowPocTest.Run();
                 Assert.True(r.Success, r.Message);
                 using (var ctx = AppDbContextFactory.Create())
                     Assert.Equal(before, Counts(ctx));

@@ -8,9 +8,9 @@ using Telrilor.Models;
 namespace Telrilor.Caisse.Desktop.Infrastructure.SqliteDev
 {
     /// <summary>
-    /// Step 5b — POC sur SQLite.
+    /// POC de bout en bout du flux vente sur SQLite.
     /// </summary>
-    public static class Step5bPocTest
+    public static class SaleFlowPocTest
     {
         public class TestResult
         {
