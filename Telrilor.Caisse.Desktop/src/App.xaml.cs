@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop.Common;
@@ -119,7 +120,7 @@ namespace Telrilor.Caisse.Desktop
             LocalizationManager.ApplyStartupCulture();
 
             // Aides de calibration : capture toutes les fenetres puis sort.
-            if (e.Args != null && System.Linq.Enumerable.Any(e.Args, a => string.Equals(a, "--capture-screens", StringComparison.OrdinalIgnoreCase)))
+            if (e.Args != null && e.Args.Any(a => string.Equals(a, "--capture-screens", StringComparison.OrdinalIgnoreCase)))
             {
                 ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 try { Telrilor.Caisse.Desktop.Common.ScreenCapturer.CaptureAll(); }

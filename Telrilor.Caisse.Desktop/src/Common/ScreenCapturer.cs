@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
@@ -229,7 +230,7 @@ namespace Telrilor.Caisse.Desktop.Common
             if (_dialogsDismissed > 0)
                 log.Add("[watchdog] " + _dialogsDismissed + " boîte(s) de dialogue native(s) refermée(s) automatiquement.");
 
-            log.Add("Terminé : " + ok + " capturé(s), " + fail + " échec(s) sur " + (screens.Count) +
+            log.Add("Terminé : " + ok + " capturé(s), " + fail + " échec(s) sur " + screens.Count +
                     " fenêtres + états écran principal.");
 
             // Writing the log must never fail the run.
@@ -277,8 +278,8 @@ namespace Telrilor.Caisse.Desktop.Common
 
             // Prefers a table whose label starts with "Table", else takes the first entry of the
             // floor plan; null when the plan is empty.
-            var table = System.Linq.Enumerable.FirstOrDefault(vm.Tables, t => t.Libelle != null && t.Libelle.StartsWith("Table"))
-                        ?? System.Linq.Enumerable.FirstOrDefault(vm.Tables);
+            var table = vm.Tables.FirstOrDefault(t => t.Libelle != null && t.Libelle.StartsWith("Table"))
+                        ?? vm.Tables.FirstOrDefault();
 
             if (vm.IsJourOuvert && table != null)
             {
@@ -474,7 +475,7 @@ namespace Telrilor.Caisse.Desktop.Common
                     // Closes all windows, not only w, so child windows it opened do not leak into
                     // later captures; the list is copied first because closing changes the
                     // collection.
-                    foreach (Window open in System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Window>(Application.Current.Windows)))
+                    foreach (Window open in Application.Current.Windows.Cast<Window>().ToList())
                     {
                         try { open.Close(); } catch { }
                     }

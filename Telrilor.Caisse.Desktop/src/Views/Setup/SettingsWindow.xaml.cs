@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using Telrilor.BusinessLogic.Services;
 using Telrilor.Caisse.Desktop;
@@ -108,8 +109,8 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
             {
                 using (var db = AppDbContextFactory.Create())
                 {
-                    var params_ = new ParametreService(db);
-                    PrixTtcCheck.IsChecked = params_.IsPrixTtc();
+                    var paramService = new ParametreService(db);
+                    PrixTtcCheck.IsChecked = paramService.IsPrixTtc();
                 }
             }
             catch (Exception ex)
@@ -127,10 +128,10 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
             {
                 using (var db = AppDbContextFactory.Create())
                 {
-                    var params_ = new ParametreService(db);
+                    var paramService = new ParametreService(db);
                     // The stored mode is reread from the database rather than trusted from the
                     // checkbox, so a matching request converts nothing.
-                    if (params_.IsPrixTtc() == wantTtc)
+                    if (paramService.IsPrixTtc() == wantTtc)
                     {
                         PrixModeStatus.Text = Strings.Settings_PrixModeAlready;
                         return;
@@ -147,7 +148,7 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
 
                     // The conversion is only attempted after an explicit Yes; a refused or failed
                     // conversion keeps the window open with its message.
-                    var result = params_.SetPrixTtcMode(wantTtc);
+                    var result = paramService.SetPrixTtcMode(wantTtc);
                     if (!result.Success)
                     {
                         PrixModeStatus.Text = result.Message;
@@ -179,7 +180,7 @@ namespace Telrilor.Caisse.Desktop.Views.Setup
                 {
                     // AsNoTracking because the row is only read for display; saving goes through a
                     // separate context in SetupService.
-                    var p = System.Linq.Queryable.FirstOrDefault(db.Set<GENERAL_PARAMS>().AsNoTracking());
+                    var p = db.Set<GENERAL_PARAMS>().AsNoTracking().FirstOrDefault();
                     // With no parameter row, the commerce form is left empty without any error.
                     if (p != null)
                     {
