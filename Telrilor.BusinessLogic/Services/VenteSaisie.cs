@@ -18,7 +18,7 @@ namespace Telrilor.BusinessLogic.Services
     {
         public int JournalId { get; set; }
         /// <summary>Client (TIER) ; 19 = Passager.</summary>
-        public int ClientId { get; set; } = 19;
+        public int ClientId { get; set; } = CatalogSeed.PassagerId;
         public string Commentaire { get; set; }
         /// <summary>Remise globale, en montant.</summary>
         public decimal RemiseGlobale { get; set; }

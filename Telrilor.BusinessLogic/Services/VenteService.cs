@@ -44,7 +44,7 @@ namespace Telrilor.BusinessLogic.Services
             if (!saisie.EnAttente)
             {
                 if (paiements.Sum(p => p.montant) < totaux.Net) return OperationResult<VENTE>.Fail("Les paiements ne couvrent pas le net à payer.");
-                if (saisie.ClientId == 19 && paiements.Any(p => Is(p.mode, ModePaiement.Credit)))
+                if (saisie.ClientId == CatalogSeed.PassagerId && paiements.Any(p => Is(p.mode, ModePaiement.Credit)))
                     return OperationResult<VENTE>.Fail("Un paiement à crédit demande un client (autre que Passager).");
             }
 

@@ -12,7 +12,7 @@ namespace Telrilor.Caisse.Desktop.Infrastructure
     /// <summary>What the till reads and writes outside the catalogue load: its session, its settings per product, its sales.</summary>
     public static class CaisseStore
     {
-        public const int Passager = 19;
+        public const int Passager = CatalogSeed.PassagerId;
         public const string BtnPrefix = "CAISSE_BTN_PREFIX";
 
         /// <summary>This till: the first CAISSE row (0 when there is none).</summary>

@@ -62,9 +62,8 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 using (var db = AppDbContextFactory.Create())
                 {
                     // The filter keeps active rows (STATUS 0) and every type except suppliers, so
-                    // the « Passager » row appears if it matches; the cast pins the query to
-                    // IQueryable so Where runs in SQL.
-                    var rows = ((IQueryable<TIER>)db.Set<TIER>().AsNoTracking())
+                    // the « Passager » row appears if it matches.
+                    _allClients = db.Set<TIER>().AsNoTracking()
                         .Where(t => t.STATUS == 0 && t.type_tier != TiersType.Fournisseur)
                         .OrderBy(t => t.nom)
                         .Select(t => new ClientRow
@@ -76,9 +75,6 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                             Adresse = t.adresse,
                         })
                         .ToList();
-                    // ToList never returns null; the fallback only keeps _allClients non-null for
-                    // ApplyFilter.
-                    _allClients = rows ?? new List<ClientRow>();
                 }
             }
             catch (Exception ex)
@@ -174,7 +170,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             ChosePassager = true;
             // Anonymous sales are still recorded against a real TIER id, so callers get 19 here
             // and should read ChosePassager to tell it apart.
-            SelectedClientId = 19;
+            SelectedClientId = CaisseStore.Passager;
             DialogResult = true;
             Close();
         }
