@@ -92,9 +92,8 @@ namespace Telrilor.Caisse.Desktop.Devices
                     gp = ctx.Set<GENERAL_PARAMS>().AsNoTracking().FirstOrDefault();
                 }
 
-                var v2 = vente; var gp2 = gp;
                 return Emit(mode, config, "Ticket — " + vente.code,
-                            k => RenderTicket(k, v2, gp2), out error);
+                            k => RenderTicket(k, vente, gp), out error);
             }
             catch (Exception ex)
             {
@@ -180,13 +179,13 @@ namespace Telrilor.Caisse.Desktop.Devices
                     return false;
                 }
 
-                byte[] logoLocal = null;
+                byte[] logo = null;
                 try
                 {
                     using (var ctx = AppDbContextFactory.Create())
                     {
                         var gp = ctx.Set<GENERAL_PARAMS>().AsNoTracking().FirstOrDefault();
-                        if (gp != null) logoLocal = gp.logo;
+                        if (gp != null) logo = gp.logo;
                     }
                 }
                 catch { }
@@ -195,10 +194,10 @@ namespace Telrilor.Caisse.Desktop.Devices
                 {
                     // The logo is loaded before rendering, and a database failure only drops it.
                     // The test page still prints without a logo.
-                    if (logoLocal != null && logoLocal.Length > 0)
+                    if (logo != null && logo.Length > 0)
                     {
                         k.Align(true);
-                        k.Image(logoLocal);
+                        k.Image(logo);
                     }
                     RenderTestPage(k);
                 }, out error);
@@ -794,14 +793,14 @@ namespace Telrilor.Caisse.Desktop.Devices
         /// </summary>
         private static string BuildZLabel(string zNumber, string fkCaisse)
         {
-            int num;
-            if (int.TryParse(zNumber, NumberStyles.Integer, CultureInfo.InvariantCulture, out num))
+            int number;
+            if (int.TryParse(zNumber, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
             {
                 int caisseId;
                 int.TryParse(fkCaisse, NumberStyles.Integer, CultureInfo.InvariantCulture, out caisseId);
                 // This pads the register to 2 digits and the number to 6. Example: "42" and "3"
                 // give "Z03-000042". A non-numeric register leaves caisseId at 0, giving "Z00-…".
-                return string.Format("Z{0:D2}-{1:D6}", caisseId, num);
+                return string.Format("Z{0:D2}-{1:D6}", caisseId, number);
             }
             return Strings.Ticket_ZNotAssigned;
         }

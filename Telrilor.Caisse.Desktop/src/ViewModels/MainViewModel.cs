@@ -305,7 +305,7 @@ namespace Telrilor.Caisse.Desktop.ViewModels
             if (p == null) return;
             var ligne = Lignes.FirstOrDefault(l => l.FkProduit == p.Id && l.Prix == p.Prix && l.RemisePct == 0m);
             if (ligne != null) ligne.Quantite += 1m;
-            else Lignes.Add(ligne = new LigneVenteViewModel { FkProduit = p.Id, Libelle = p.Libelle, Prix = p.Prix, Quantite = 1m, TvaPct = p.TvaPct });
+            else Lignes.Add(new LigneVenteViewModel { FkProduit = p.Id, Libelle = p.Libelle, Prix = p.Prix, Quantite = 1m, TvaPct = p.TvaPct });
             Recalculer();
         }
 

@@ -66,7 +66,7 @@ namespace Telrilor.Caisse.Desktop.Infrastructure.SqliteDev
                             Message = $"OK — {produitsCount} PRODUITs, {ventesCount} VENTEs, {imagesCount} IMAGES, {tiersCount} TIERs. " +
                                       $"LINQ filter: {produitsActifs.Count} actifs ; Top3 ventes: " +
                                       string.Join(", ", ventesRecentes.Select(v =>
-                                          $"#{v.id}={((decimal)v.netApayer).ToString("0.000")}"))
+                                          $"#{v.id}={v.netApayer.ToString("0.000")}"))
                         };
                     }
                 }
