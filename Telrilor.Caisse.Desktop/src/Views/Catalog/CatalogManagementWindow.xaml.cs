@@ -41,7 +41,7 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
             LoadTvas();
         }
 
-        /// <summary>Exécute une écriture via <see cref="CatalogService"/>, affiche le résultat et recharge le catalogue partagé.</summary>
+        /// <summary>Exécute une écriture via <see cref="CatalogService"/> et affiche le résultat.</summary>
         private bool RunWrite(Func<CatalogService, OperationResult> action)
         {
             // Every save, delete and activation goes through this method. This check blocks all of
@@ -160,10 +160,10 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
         {
             using (DbContext ctx = AppDbContextFactory.Create())
             {
-                int del = 2;
-                // Rows whose status equals del are left out. The same list feeds the parent combo
+                int deleted = 2;
+                // Rows whose status equals deleted are left out. The same list feeds the parent combo
                 // on the sub-family tab, so only these families can be chosen as a parent.
-                List<FAMILLE> familles = ctx.Set<FAMILLE>().Where(f => f.status != del).OrderBy(f => f.libelle).ToList();
+                List<FAMILLE> familles = ctx.Set<FAMILLE>().Where(f => f.status != deleted).OrderBy(f => f.libelle).ToList();
                 FamilleGrid.ItemsSource = familles;
                 SousFamilleParent.ItemsSource = familles;
             }
@@ -211,8 +211,8 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
         {
             using (DbContext ctx = AppDbContextFactory.Create())
             {
-                int del = 2;
-                SousFamilleGrid.ItemsSource = ctx.Set<SOUSoFAMILLE>().Where(s => s.status != del).OrderBy(s => s.libelle).ToList();
+                int deleted = 2;
+                SousFamilleGrid.ItemsSource = ctx.Set<SOUSoFAMILLE>().Where(s => s.status != deleted).OrderBy(s => s.libelle).ToList();
             }
         }
 

@@ -239,7 +239,7 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
                 bar_code = BarCodeBox.Text?.Trim(),
                 fk_famille = FamilleCombo.SelectedValue as int?,
                 fk_sous_famille = SousFamilleCombo.SelectedValue as int?,
-                fk_nature = (int)(NatureCombo.SelectedValue as int? ?? 0),
+                fk_nature = NatureCombo.SelectedValue as int? ?? 0,
                 fk_marque = MarqueCombo.SelectedValue as int?,
                 fk_unite = (int)UniteCombo.SelectedValue,
                 fk_tva = (int)TvaCombo.SelectedValue,
@@ -287,9 +287,9 @@ namespace Telrilor.Caisse.Desktop.Views.Catalog
                 // Sauvegarde de l'image APRÈS le produit, dans un contexte séparé.
                 if (_imageChanged && _fullImageBytes != null)
                 {
-                    using (var ctx2 = AppDbContextFactory.Create())
+                    using (var ctx = AppDbContextFactory.Create())
                     {
-                        var service = new CatalogService(ctx2, new DesktopCurrentUser(), AppMode.IsConnected);
+                        var service = new CatalogService(ctx, new DesktopCurrentUser(), AppMode.IsConnected);
                         service.SetProduitImage(savedId, _fullImageBytes, _smallImageBytes, _imageFileName, _imageMime);
                     }
                 }

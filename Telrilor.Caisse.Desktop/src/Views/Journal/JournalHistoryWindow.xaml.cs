@@ -143,7 +143,7 @@ public partial class JournalHistoryWindow : Window
         {
             // Header order must match the order of the row values: ten columns each, the Z label
             // first.
-            var samples = CsvExporter.Write(dlg.FileName,
+            var exportedCount = CsvExporter.Write(dlg.FileName,
                 new[] { Localization.Strings.Journal_ColZ, Localization.Strings.Journal_ColOuverture,
                         Localization.Strings.Journal_ColFermeture, Localization.Strings.Journal_ColOperateur,
                         Localization.Strings.Journal_ColCa, Localization.Strings.Journal_ColTickets,
@@ -156,7 +156,7 @@ public partial class JournalHistoryWindow : Window
                              j.CashCompte.HasValue ? CsvExporter.Money(j.CashCompte.Value) : "",
                              j.EcartCaisse.HasValue ? CsvExporter.Money(j.EcartCaisse.Value) : "",
                              j.EtatLabel, j.CaisseNonConforme ? Localization.Strings.Journal_CsvNon : Localization.Strings.Journal_CsvOui });
-            this.StatusText.Text = Localization.Strings.Journal_ExportCsvDone + samples + Localization.Strings.Journal_ExportCsvJournaux + dlg.FileName;
+            this.StatusText.Text = Localization.Strings.Journal_ExportCsvDone + exportedCount + Localization.Strings.Journal_ExportCsvJournaux + dlg.FileName;
         }
         catch (Exception ex) { this.StatusText.Text = Localization.Strings.Journal_ExportFailed + ex.Message; }
     }

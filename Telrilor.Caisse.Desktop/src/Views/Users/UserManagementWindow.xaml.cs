@@ -390,23 +390,23 @@ namespace Telrilor.Caisse.Desktop.Views.Users
         private void Apply_Click(object sender, RoutedEventArgs e)
         {
             ErrorText.Text = string.Empty;
-            var a = NewPinBox.Password ?? string.Empty;
-            var b = ConfirmBox.Password ?? string.Empty;
+            var pin = NewPinBox.Password ?? string.Empty;
+            var confirm = ConfirmBox.Password ?? string.Empty;
             // These are the same rules as account creation: at least 4 characters, digits only,
             // and both entries identical.
-            if (a.Length < MinPinLength)
+            if (pin.Length < MinPinLength)
             {
                 ErrorText.Text = StringsRes.ResetPin_PinMinPrefix + MinPinLength + StringsRes.ResetPin_PinMinSuffix;
                 NewPinBox.Focus();
                 return;
             }
-            if (!a.All(char.IsDigit))
+            if (!pin.All(char.IsDigit))
             {
                 ErrorText.Text = StringsRes.ResetPin_PinNumericOnly;
                 NewPinBox.Focus();
                 return;
             }
-            if (a != b)
+            if (pin != confirm)
             {
                 ErrorText.Text = StringsRes.ResetPin_Mismatch;
                 ConfirmBox.Focus();
@@ -414,7 +414,7 @@ namespace Telrilor.Caisse.Desktop.Views.Users
             }
             // NewPin is set only after every check has passed, so it is null whenever the dialog
             // is cancelled.
-            NewPin = a;
+            NewPin = pin;
             DialogResult = true;
             Close();
         }
