@@ -9,7 +9,7 @@ namespace Telrilor.Caisse.Desktop.Common
     /// <summary>
     /// Multilingue des FENÊTRES.
     ///
-    /// Principe C# + XAML pur : chaque .xaml contient des clés {x:Static res:S.Xxx},
+    /// Principe C# + XAML pur : chaque .xaml contient des clés {x:Static loc:Strings.Xxx} ou {loc:Tr Xxx},
     /// le C# ne traduit pas. La langue s'applique au DÉMARRAGE, avant l'instanciation de la
     /// MainWindow : Thread.CurrentUICulture est FIGÉ au moment où WPF résout les {x:Static}.
     /// Changer la langue EXIGE donc un redémarrage.

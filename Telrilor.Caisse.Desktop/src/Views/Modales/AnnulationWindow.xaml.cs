@@ -103,7 +103,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             }
 
             code = code.Trim();
-            VenteView vv = null;
+            VenteView venteView = null;
             string err = null;
 
             try
@@ -111,9 +111,9 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 using (var db = AppDbContextFactory.Create())
                 {
                     var user = new DesktopCurrentUser();
-                    var params_ = new ParametreService(db);
+                    var paramService = new ParametreService(db);
                     var codes = new CodeService(db);
-                    var stock = new StockService(db, user, params_, codes);
+                    var stock = new StockService(db, user, paramService, codes);
                     var creances = new CreanceService(db, user);
                     var venteService = new VenteService(db, user, stock, creances, codes);
 
@@ -132,7 +132,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                         else if (vente.state == 3) { err = Strings.Annulation_VenteEnAttente; }
                         else
                         {
-                            vv = venteService.LoadVenteView(vente);
+                            venteView = venteService.LoadVenteView(vente);
                         }
                     }
                 }
@@ -141,15 +141,15 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
 
             if (err != null) { ErrorText.Text = Strings.Annulation_ErreurPrefix + err; return; }
             // No error and no view means no sale matched the trimmed code.
-            if (vv == null) { ErrorText.Text = string.Format(Strings.Annulation_AucuneVenteCode, code); return; }
+            if (venteView == null) { ErrorText.Text = string.Format(Strings.Annulation_AucuneVenteCode, code); return; }
 
-            _venteView = vv;
-            VenteHeaderText.Text = string.Format(Strings.Annulation_VenteHeaderFormat, vv.code, vv.nom);
+            _venteView = venteView;
+            VenteHeaderText.Text = string.Format(Strings.Annulation_VenteHeaderFormat, venteView.code, venteView.nom);
             VenteSubText.Text = string.Format(Strings.Annulation_VenteSubFormat,
-                vv.Date, vv.netApayer, vv.Articles.Count, vv.Payements.Count);
+                venteView.Date, venteView.netApayer, venteView.Articles.Count, venteView.Payements.Count);
             VenteInfoBox.Visibility = Visibility.Visible;
 
-            foreach (var a in vv.Articles)
+            foreach (var a in venteView.Articles)
             {
                 var row = new ArticleRow
                 {
@@ -163,7 +163,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 Articles.Add(row);
             }
 
-            foreach (var p in vv.Payements)
+            foreach (var p in venteView.Payements)
             {
                 var row = new PaiementRow { Id = p.id, Mode = p.mode, Avance = p.avance, Chk = false };
                 row.PropertyChanged += Row_PropertyChanged;
@@ -242,7 +242,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             bool anyCheckedArticle = Articles.Any(a => a.Chk);
             bool anyQtyReduced = Articles.Any(a => !a.Chk && a.HasValidNewQuantite && a.NewQuantite < a.Quantite);
             bool anyCheckedPayment = Paiements.Any(p => p.Chk);
-            bool enabled = (anyCheckedArticle || anyQtyReduced || anyCheckedPayment);
+            bool enabled = anyCheckedArticle || anyQtyReduced || anyCheckedPayment;
 
             ErrorText.Text = string.Empty;
             ApplyModificationsButton.IsEnabled = enabled;
@@ -365,9 +365,9 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 using (var db = AppDbContextFactory.Create())
                 {
                     var user = new DesktopCurrentUser();
-                    var params_ = new ParametreService(db);
+                    var paramService = new ParametreService(db);
                     var codes = new CodeService(db);
-                    var stock = new StockService(db, user, params_, codes);
+                    var stock = new StockService(db, user, paramService, codes);
                     var creances = new CreanceService(db, user);
                     // AnnulerVente works on the flags and quantities already set on _venteView;
                     // the services are rebuilt on a fresh context because each load or save uses

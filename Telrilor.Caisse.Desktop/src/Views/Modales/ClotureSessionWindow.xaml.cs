@@ -178,9 +178,9 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
 
             // L'écart de caisse ne bloque pas : il faut seulement un compte valide
             // et aucune vente en attente.
-            var alwaysCloseable = TryGetCompte(out _);
+            var hasValidCompte = TryGetCompte(out _);
             var standByClear = _standByCount == 0;
-            ClotureButton.IsEnabled = alwaysCloseable && standByClear;
+            ClotureButton.IsEnabled = hasValidCompte && standByClear;
         }
 
         private void PrintPreview_Click(object sender, RoutedEventArgs e)
@@ -281,11 +281,10 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 MessageBox.Show(Strings.Cloture_OkImprimanteInjoignable + printMsg, Strings.Cloture_OkTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
             }
 
-            var closedJournalId = _journalId;
             SyncServer.Use(AppMode.IsConnected ? AppMode.SyncServerUrl : null, AppDbContextFactory.Create);
             // Sync errors are swallowed. The dialog still returns true, since the journal is
             // already closed.
-            try { Push.PushJournal(closedJournalId, default(CancellationToken)); } catch { }
+            try { Push.PushJournal(_journalId, default(CancellationToken)); } catch { }
             DialogResult = true;
             Close();
         }

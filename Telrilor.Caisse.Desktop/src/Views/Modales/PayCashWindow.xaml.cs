@@ -118,28 +118,28 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
 
         private void MontantBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            decimal m;
+            decimal saisi;
             // If the text cannot be parsed, for example when it is empty, the full amount due is
             // shown again.
-            if (!ModalHelpers.TryParseDecimal(MontantBox.Text, out m))
+            if (!ModalHelpers.TryParseDecimal(MontantBox.Text, out saisi))
             {
                 ResteLabel.Text = Strings.PayCash_RemainderLabel;
                 ResteText.Text = _resteInitial.ToString("0.000", CultureInfo.CurrentCulture);
                 return;
             }
-            // 3.36 : le libellé du montant est DYNAMIQUE. Si le client paie plus que
+            // Le libellé du montant est DYNAMIQUE. Si le client paie plus que
             // le reste à payer, il s'agit de la monnaie à rendre ("CHANGE A RENDRE :
             // X") et son montant est rendu explicite, au lieu d'un montant restant
             // comme implicitement négatif.
-            if (m > _resteInitial)
+            if (saisi > _resteInitial)
             {
                 ResteLabel.Text = Strings.PayCash_ChangeLabel;
-                ResteText.Text = (m - _resteInitial).ToString("0.000", CultureInfo.CurrentCulture);
+                ResteText.Text = (saisi - _resteInitial).ToString("0.000", CultureInfo.CurrentCulture);
             }
             else
             {
                 ResteLabel.Text = Strings.PayCash_RemainderLabel;
-                ResteText.Text = (_resteInitial - m).ToString("0.000", CultureInfo.CurrentCulture);
+                ResteText.Text = (_resteInitial - saisi).ToString("0.000", CultureInfo.CurrentCulture);
             }
         }
 

@@ -29,7 +29,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
             DecimalKey.Content = _sep;
 
             ProduitText.Text = libelle;
-            // Affichage avec 3 décimales au format de la culture (virgule FR/TN).
+            // Affichage avec au plus 3 décimales au format de la culture (virgule FR/TN).
             PrixBox.Text = currentPrix.ToString("0.###", CultureInfo.CurrentCulture);
 
             // Marque "pas pristine" dès qu'un touche est pressée (clavier physique).

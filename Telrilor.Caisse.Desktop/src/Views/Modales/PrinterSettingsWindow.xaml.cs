@@ -306,7 +306,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 var sb = new StringBuilder();
                 sb.AppendLine(Strings.PrinterSettings_DiagModeDeclared + cfg.Mode);
                 sb.AppendLine(Strings.PrinterSettings_DiagModeEffective + cfg.EffectiveMode());
-                sb.AppendLine(Strings.PrinterSettings_DiagTargetPrinter + (cfg.EffectiveTargetName()));
+                sb.AppendLine(Strings.PrinterSettings_DiagTargetPrinter + cfg.EffectiveTargetName());
                 sb.AppendLine(Strings.PrinterSettings_DiagDefaultPrinter + (RawPrinterHelper.GetDefaultPrinterName() ?? Strings.PrinterSettings_DiagNone));
                 sb.AppendLine(Strings.PrinterSettings_DiagTransport + cfg.Transport + (cfg.DumpToFile ? Strings.PrinterSettings_DiagDumpFile : ""));
                 if (cfg.DumpToFile || cfg.Transport == Devices.Transport.PrinterTransportKind.File) sb.AppendLine("  " + Devices.Transport.FileTransport.DumpPath);

@@ -55,8 +55,8 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 using (var ctx = AppDbContextFactory.Create())
                 {
                     // Both Includes are needed because the projection runs in memory after the
-                    // first ToList. Without them, reading TIER and Articles on an untracked,
-                    // disposed context would fail.
+                    // first ToList, and TIER and Articles are not lazy-loaded: without them, TIER
+                    // would be null and Articles empty.
                     result = ctx.Set<Models.VENTE>()
                         .Where(v => v.fk_journal == _journalId && v.state == 3)
                         .Include(v => v.TIER)

@@ -37,7 +37,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                 // thrown.
                 if (app == null || app.Dispatcher == null) return;
                 // Invoke is synchronous, so the caller waits until the preview is closed.
-                app.Dispatcher.Invoke(new Action(() =>
+                app.Dispatcher.Invoke(() =>
                 {
                     var w = new TicketPreviewWindow(title, content);
                     var main = app.MainWindow;
@@ -50,7 +50,7 @@ namespace Telrilor.Caisse.Desktop.Views.Modales
                         try { w.Owner = main; } catch { }
                     }
                     w.ShowDialog();
-                }));
+                });
             }
             catch
             {
