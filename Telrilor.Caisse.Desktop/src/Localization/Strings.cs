@@ -4,7 +4,7 @@ using System.Resources;
 namespace Telrilor.Caisse.Desktop.Localization
 {
     /// <summary>
-    /// Chaînes UI de la caisse, lues dans la ressource {@code Strings} embarquée dans l’assembly,
+    /// Chaînes UI de la caisse, lues dans la ressource <c>Strings</c> embarquée dans l’assembly,
     /// selon la culture d’interface courante.
     /// </summary>
     public static class Strings
